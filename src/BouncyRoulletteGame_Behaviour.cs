@@ -662,7 +662,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         EventABI myEventAbi = BouncyRoulletteGameService.CommitmentOpenedDTO.GetEventABI();
         // The queue id is passed as the indexed topic filter, so only logs for this queue are
         // returned.
-        yield return fetchLogs.SendRequest(Nethereum.Contracts.Extensions.EventExtensions.CreateFilterInput<BigInteger>(myEventAbi, "0xab0f4a0b996363785a73ef4a14595403a89c7aee", queueID_bi));
+        yield return fetchLogs.SendRequest(Nethereum.Contracts.EventExtensions.CreateFilterInput<BigInteger>(myEventAbi, "0xab0f4a0b996363785a73ef4a14595403a89c7aee", queueID_bi));
         
         var betOpenedEvents = fetchLogs.Result.DecodeAllEvents<BouncyRoulletteGameService.CommitmentOpenedDTO>();
 
@@ -704,7 +704,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
         EventABI myEventAbi = BouncyRoulletteGameService.PlayerWonDTO.GetEventABI();
 
-        yield return fetchLogs.SendRequest(Nethereum.Contracts.Extensions.EventExtensions.CreateFilterInput<BigInteger>(myEventAbi, "0xab0f4a0b996363785a73ef4a14595403a89c7aee", queueID_bi));
+        yield return fetchLogs.SendRequest(Nethereum.Contracts.EventExtensions.CreateFilterInput<BigInteger>(myEventAbi, "0xab0f4a0b996363785a73ef4a14595403a89c7aee", queueID_bi));
         var WinnerLogs = fetchLogs.Result.DecodeAllEvents<BouncyRoulletteGameService.PlayerWonDTO>();
 
         Debug.Log("Check Winings event count : " + WinnerLogs.Count + " for queueID: " + queueID);
@@ -736,7 +736,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
         EventABI myEventAbi = BouncyRoulletteGameService.PlayerWonDTO.GetEventABI();
 
-        yield return fetchLogs.SendRequest(Nethereum.Contracts.Extensions.EventExtensions.CreateFilterInput<BigInteger>(myEventAbi, "0xab0f4a0b996363785a73ef4a14595403a89c7aee", queueID_bi));
+        yield return fetchLogs.SendRequest(Nethereum.Contracts.EventExtensions.CreateFilterInput<BigInteger>(myEventAbi, "0xab0f4a0b996363785a73ef4a14595403a89c7aee", queueID_bi));
         var WinnerLogs = fetchLogs.Result.DecodeAllEvents<BouncyRoulletteGameService.PlayerWonDTO>();
 
         Debug.Log("Check Winings event count : " + WinnerLogs.Count + " for queueID: " + queueID);

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.Events;
-using RandHashUtils;
+using static RandHashUtils;
 using Nethereum.JsonRpc.UnityClient;
 using Nethereum.Util;
 

@@ -14,6 +14,7 @@ public class MultyPlayer_Panel : MonoBehaviour
     List<Image> playerPanels;
     public int currentPlayer = 0;
     public int state = 0;  // 0 bet 1 spin
+    public static class PlayerState { public const int MOVEBET = 0; }
 
     public Color[] playerColors;
     List<Text> playerTexts;

@@ -13,6 +13,11 @@ public static partial class Scenes
         {
             case 0: StartMenu(); break;
             case 1: Accounts(); break;
+            case 2: Game(); break;
+            case 3: Wallet(); break;
+            case 4: Roulette(); break;
+            case 5: Multiplayer(); break;
+            case 6: Sandbox(); break;
             default: Debug.LogError("Scene " + index + " is not in the build"); break;
         }
     }

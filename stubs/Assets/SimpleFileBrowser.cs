@@ -33,7 +33,7 @@ namespace SimpleFileBrowser
             if (IsOpen) return false;
             IsOpen = true; Success = false; Result = null;
             successCall = onSuccess; cancelCall = onCancel;
-            Engine.Report($"[file dialog] {title} ({button}, {defaultFilter} files): pick PATH or cancel");
+            Engine.Report($"[file dialog] {title} ({button}{(defaultFilter == null ? "" : ", " + defaultFilter + " files")}): pick PATH or cancel");
             return true;
         }
 

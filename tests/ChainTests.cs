@@ -164,7 +164,7 @@ namespace Tests
         }
 
         // Runs stubs/chain/chain.js with the arguments; the node's other players, faucet and time.
-        static string Chain(string arguments)
+        internal static string Chain(string arguments)
         {
             var dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs", "chain")))

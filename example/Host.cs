@@ -102,7 +102,8 @@ public class Host
         return GameObject.Find(name) ?? Engine.AllObjects.FirstOrDefault(g => g.name == name);
     }
 
-    /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons.</summary>
+    /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons, and
+    /// where the UI helpers have moved, turned or drawn to.</summary>
     public static void Show()
     {
         foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy).ToList())
@@ -118,6 +119,10 @@ public class Host
                     case Button b: Engine.Report($"  button {go.name}: {(b.interactable ? "can press" : "disabled")}"); break;
                     case CanvasGroup g when g.alpha < 1: Engine.Report($"  faded {go.name}: alpha {g.alpha:F2}"); break;
                     case ChipStack s when s.GetValue() != 0: Engine.Report($"  chips {go.name}: {s.GetValue()}"); break;
+                    case RectTransform_Animator _: case FitInScreen _: Engine.Report($"  place {go.name}: {(Vector2)go.transform.position}"); break;
+                    case SimpleRotator _: Engine.Report($"  turned {go.name}: {go.transform.localEulerAngles.z:F0} degrees"); break;
+                    case daltanor.DataRenderer2D.UILine l:
+                        Engine.Report($"  line {go.name}: {(Vector2)l.line.points[0].position} to {(Vector2)l.line.points[1].position}, drawn {l.line.option.endRatio:F2}"); break;
                 }
         }
     }

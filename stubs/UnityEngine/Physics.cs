@@ -23,7 +23,9 @@ namespace UnityEngine
         public float drag;
         public float angularDrag = 0.05f;
         public bool useGravity = true;
-        public bool isKinematic;
+        bool kinematic;
+        /// <summary>Taking the body out of physics stops it, as in Unity: its velocities are cleared.</summary>
+        public bool isKinematic { get => kinematic; set { kinematic = value; if (value) velocity = angularVelocity = Vector3.zero; } }
         public float maxAngularVelocity = 7f;
         public RigidbodyConstraints constraints;
         public Vector3 velocity;

@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using SimpleFileBrowser;
 using TMPro;
 using UnityEngine;
@@ -26,8 +28,25 @@ public class Host
         Input.location.enabledByUser = Gps != "off";
         Input.location.outcome = Gps == "never" ? LocationService.Outcome.Never : Gps == "fail" ? LocationService.Outcome.Failed : LocationService.Outcome.Running;
         Engine.sceneBuilder = Scenes.Build;
+        OpenPage();
         Engine.LoadSceneNow(index);
         Engine.Frame();
+    }
+
+    delegate void PageReport(string line);
+    delegate void PageStart(PageReport report);
+    static readonly PageReport pageReport = line => Engine.Report(line);
+    static IntPtr page;
+
+    /// <summary>A fresh page (stubs/page), loaded once as the scripts' "__Internal" library.</summary>
+    static void OpenPage()
+    {
+        if (page == IntPtr.Zero)
+        {
+            page = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libpage.so"));
+            NativeLibrary.SetDllImportResolver(typeof(JS_InteropLayer).Assembly, (name, _, _) => name == "__Internal" ? page : IntPtr.Zero);
+        }
+        Marshal.GetDelegateForFunctionPointer<PageStart>(NativeLibrary.GetExport(page, "PageStart"))(pageReport);
     }
 
     public void Run(params string[] lines)
@@ -102,7 +121,8 @@ public class Host
         return GameObject.Find(name) ?? Engine.AllObjects.FirstOrDefault(g => g.name == name);
     }
 
-    /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons.</summary>
+    /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons, chip
+    /// stacks and cameras.</summary>
     public static void Show()
     {
         foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy).ToList())
@@ -118,6 +138,7 @@ public class Host
                     case Button b: Engine.Report($"  button {go.name}: {(b.interactable ? "can press" : "disabled")}"); break;
                     case CanvasGroup g when g.alpha < 1: Engine.Report($"  faded {go.name}: alpha {g.alpha:F2}"); break;
                     case ChipStack s when s.GetValue() != 0: Engine.Report($"  chips {go.name}: {s.GetValue()}"); break;
+                    case Camera _: Engine.Report($"  camera {go.name}: at {go.transform.position}, turned {go.transform.eulerAngles}"); break;
                 }
         }
     }

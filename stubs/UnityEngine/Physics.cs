@@ -309,14 +309,17 @@ namespace UnityEngine
         static void UpdateTriggers(List<Collider> colliders)
         {
             var now = new HashSet<(Collider, Collider)>();
+            // Each collider's body and bounds once per step; pairs whose bounds miss cannot overlap.
+            var body = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
+            var bounds = colliders.ToDictionary(c => c, c => c.WorldBounds);
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
-                    if (a.attachedRigidbody != null && a.attachedRigidbody == b.attachedRigidbody) continue;
-                    if (Overlap(a, b)) now.Add((a, b));
+                    if (body[a] == null && body[b] == null) continue;
+                    if (body[a] != null && body[a] == body[b]) continue;
+                    if (bounds[a].Intersects(bounds[b]) && Overlap(a, b)) now.Add((a, b));
                 }
             foreach (var (a, b) in now.Where(p => !triggerPairs.Contains(p)).ToList())
             {

@@ -34,11 +34,13 @@ public class Host
     }
 
     delegate void PageReport(string line);
-    delegate void PageStart(PageReport report);
+    delegate void PageStart(PageReport report, int queueSize, string startingBets);
     static readonly PageReport pageReport = line => Engine.Report(line);
     static IntPtr page;
 
-    /// <summary>A fresh page (stubs/page), loaded once as the scripts' "__Internal" library.</summary>
+    /// <summary>A fresh page (stubs/page), loaded once as the scripts' "__Internal" library. Its
+    /// queue's size and starting bets are the settings PAGE_QUEUE_SIZE (6) and PAGE_QUEUE_BETS
+    /// (places, "1,3").</summary>
     static void OpenPage()
     {
         if (page == IntPtr.Zero)
@@ -46,7 +48,8 @@ public class Host
             page = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libpage.so"));
             NativeLibrary.SetDllImportResolver(typeof(JS_InteropLayer).Assembly, (name, _, _) => name == "__Internal" ? page : IntPtr.Zero);
         }
-        Marshal.GetDelegateForFunctionPointer<PageStart>(NativeLibrary.GetExport(page, "PageStart"))(pageReport);
+        int.TryParse(Environment.GetEnvironmentVariable("PAGE_QUEUE_SIZE") ?? "6", out int size);
+        Marshal.GetDelegateForFunctionPointer<PageStart>(NativeLibrary.GetExport(page, "PageStart"))(pageReport, size, Environment.GetEnvironmentVariable("PAGE_QUEUE_BETS") ?? "");
     }
 
     public void Run(params string[] lines)
@@ -122,7 +125,7 @@ public class Host
     }
 
     /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons, chip
-    /// stacks and cameras.</summary>
+    /// stacks, masked panels and cameras.</summary>
     public static void Show()
     {
         foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy).ToList())
@@ -138,6 +141,7 @@ public class Host
                     case Button b: Engine.Report($"  button {go.name}: {(b.interactable ? "can press" : "disabled")}"); break;
                     case CanvasGroup g when g.alpha < 1: Engine.Report($"  faded {go.name}: alpha {g.alpha:F2}"); break;
                     case ChipStack s when s.GetValue() != 0: Engine.Report($"  chips {go.name}: {s.GetValue()}"); break;
+                    case Mask m when m.enabled: Engine.Report($"  masked {go.name}: height {((RectTransform)go.transform).sizeDelta.y:F0}"); break;
                     case Camera _: Engine.Report($"  camera {go.name}: at {go.transform.position}, turned {go.transform.eulerAngles}"); break;
                 }
         }

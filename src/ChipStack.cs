@@ -19,9 +19,10 @@ public class ChipStack : MonoBehaviour
         value += _value;
     }
 
+    /// <summary>Takes chips off, down to an empty stack.</summary>
     public void Remove(int _value)
     {
-        value -= _value;
+        value = System.Math.Max(0, value - _value);
     }
 
     private void OnMouseEnter()

@@ -228,6 +228,9 @@ public class MultyPlayer_Panel : MonoBehaviour
             else
             {
                 state = 0;
+                // Player 1's balance is swapped in first: clearing the history stores the balance
+                // held into the current player's row.
+                this.UpdateCurrentBalance();
                 BetHistoryManager_LMP.getInstance().ClearHistory();
                 this.ClearUp();
                 Debug.Log("HISTORY CLEARED!");

@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using SimpleFileBrowser;
 using TMPro;
 using UnityEngine;
@@ -26,8 +28,28 @@ public class Host
         Input.location.enabledByUser = Gps != "off";
         Input.location.outcome = Gps == "never" ? LocationService.Outcome.Never : Gps == "fail" ? LocationService.Outcome.Failed : LocationService.Outcome.Running;
         Engine.sceneBuilder = Scenes.Build;
+        OpenPage();
         Engine.LoadSceneNow(index);
         Engine.Frame();
+    }
+
+    delegate void PageReport(string line);
+    delegate void PageStart(PageReport report, int queueSize, string startingBets);
+    static readonly PageReport pageReport = line => Engine.Report(line);
+    static IntPtr page;
+
+    /// <summary>A fresh page (stubs/page), loaded once as the scripts' "__Internal" library. Its
+    /// queue's size and starting bets are the settings PAGE_QUEUE_SIZE (6) and PAGE_QUEUE_BETS
+    /// (places, "1,3").</summary>
+    static void OpenPage()
+    {
+        if (page == IntPtr.Zero)
+        {
+            page = NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libpage.so"));
+            NativeLibrary.SetDllImportResolver(typeof(JS_InteropLayer).Assembly, (name, _, _) => name == "__Internal" ? page : IntPtr.Zero);
+        }
+        int.TryParse(Environment.GetEnvironmentVariable("PAGE_QUEUE_SIZE") ?? "6", out int size);
+        Marshal.GetDelegateForFunctionPointer<PageStart>(NativeLibrary.GetExport(page, "PageStart"))(pageReport, size, Environment.GetEnvironmentVariable("PAGE_QUEUE_BETS") ?? "");
     }
 
     public void Run(params string[] lines)
@@ -102,8 +124,8 @@ public class Host
         return GameObject.Find(name) ?? Engine.AllObjects.FirstOrDefault(g => g.name == name);
     }
 
-    /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons, and
-    /// where the UI helpers have moved, turned or drawn to.</summary>
+    /// <summary>The active texts and fields, images' colours and fills, dropdowns and buttons, chip
+    /// stacks, masked panels and cameras, and where the UI helpers have moved, turned or drawn to.</summary>
     public static void Show()
     {
         foreach (var go in Engine.AllObjects.Where(g => g.activeInHierarchy).ToList())
@@ -123,6 +145,8 @@ public class Host
                     case SimpleRotator _: Engine.Report($"  turned {go.name}: {go.transform.localEulerAngles.z:F0} degrees"); break;
                     case daltanor.DataRenderer2D.UILine l:
                         Engine.Report($"  line {go.name}: {(Vector2)l.line.points[0].position} to {(Vector2)l.line.points[1].position}, drawn {l.line.option.endRatio:F2}"); break;
+                    case Mask m when m.enabled: Engine.Report($"  masked {go.name}: height {((RectTransform)go.transform).sizeDelta.y:F0}"); break;
+                    case Camera _: Engine.Report($"  camera {go.name}: at {go.transform.position}, turned {go.transform.eulerAngles}"); break;
                 }
         }
     }

@@ -110,8 +110,8 @@ public class Host
             foreach (var c in go.GetComponents<Component>())
                 switch (c)
                 {
-                    case TMP_Text t when t.text != "": Engine.Report($"  text {go.name}: {t.text.Replace("\n", " | ")}"); break;
-                    case Text t when t.text != "": Engine.Report($"  text {go.name}: {t.text.Replace("\n", " | ")}"); break;
+                    case TMP_Text t when !string.IsNullOrEmpty(t.text): Engine.Report($"  text {go.name}: {t.text.Replace("\n", " | ")}"); break;
+                    case Text t when !string.IsNullOrEmpty(t.text): Engine.Report($"  text {go.name}: {t.text.Replace("\n", " | ")}"); break;
                     case TMP_InputField f: Engine.Report($"  field {go.name}: \"{f.shownText}\"{(f.interactable ? "" : " (locked)")}"); break;
                     case Image i: Engine.Report($"  image {go.name}: {Colour(i.color)}{(i.type == Image.Type.Filled ? $" fill {i.fillAmount:F2}" : "")}"); break;
                     case Dropdown d: Engine.Report($"  dropdown {go.name}: {(d.options.Count > 0 ? d.options[d.value].text : "(empty)")}{(d.interactable ? "" : " (locked)")}"); break;

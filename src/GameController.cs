@@ -359,6 +359,7 @@ public class GameController : MonoBehaviour
                     ids[slotsCounter] = qsbData.WinningProbabilityNumerator;
                     players[slotsCounter] = qsbData.Player;
                     slots[slotsCounter] = (int)qsbData.SlotIndex;
+                    rhps[slotsCounter].SetIDX((int)qsbData.SlotIndex);
 
                     for (int i = 0; i < randHashPairsList.Count; i++)
                     {

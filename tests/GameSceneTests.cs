@@ -1,0 +1,273 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Nethereum.Hex.HexConvertors.Extensions;
+using Nethereum.Signer;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The game scene as a new user plays it against the local chain (ETH_NODE_URL): an account in the
+/// book, unlocked in the holder, reaches the table through the start menu; the chain script
+/// funds it and plays the other players and time.
+/// </summary>
+public class GameSceneTests
+{
+    string address;
+
+    SceneTest Player(string fund = "10 100")
+    {
+        var t = new SceneTest();
+        var key = EthECKey.GenerateKey();
+        address = key.GetPublicAddress();
+        SaveSystem.SaveAccount(new AccountData("player", address, "{}"));
+        if (fund != null) Chain("fund " + address + " " + fund);
+        t.Host.Start("start");
+        PersistentAccountManager.accountManager.SetPublicAddress(address);
+        PersistentAccountManager.accountManager.SetPKey(key.GetPrivateKeyAsBytes().ToHex(true));
+        t.Run("click Play", "wait 1");
+        return t;
+    }
+
+    /// <summary>Creates a game through the create panel and returns its id once its board loaded.</summary>
+    static int Create(SceneTest t, int sizeIndex, string bet = "2", string allowance = "10")
+    {
+        if (allowance != null) t.Run("click ChangeAllowance", "type AllowanceAmount " + allowance, "click RaiseAllowance", "wait 3");
+        t.Run("click NewGame", "select QueueSize " + sizeIndex, "type BetAmount " + bet, "click CreateOK");
+        int id = int.Parse(Text(t, "TxText").Split(": ")[1]);
+        t.Run("wait 9", "click CloseLog");
+        Assert.StartsWith("game ID: " + id + " ", Text(t, "GameId"));
+        return id;
+    }
+
+    static string Text(SceneTest t, string name) => t.Find(name).GetComponent<TMP_Text>().text;
+    static bool Pressable(SceneTest t, string name) => t.Find(name).GetComponent<Button>().interactable;
+    static bool Shown(SceneTest t, string name) => t.Find(name)?.activeInHierarchy == true;
+    static Token[] Tokens(SceneTest t, int slot) => t.Find("Holder" + slot).GetComponentsInChildren<Token>();
+    // The spin is read after as many steps as its prediction ran (6 s and one).
+    static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
+    static T The<T>() => Engine.AllObjects.Select(g => g.GetComponent<T>()).First(c => c != null);
+
+    [Fact]
+    public void UserInfoShowsTheFiguresAndChangesTheAllowance()
+    {
+        using var t = Player();
+        Assert.Equal((address, "10", "100", "0"), (Text(t, "Address"), Text(t, "Ether"), Text(t, "Tokens"), Text(t, "Allowance")));
+
+        t.Run("click ChangeAllowance", "type AllowanceAmount 7", "click RaiseAllowance");
+        Assert.Equal("transaction mined", Text(t, "TxText"));
+        Assert.StartsWith("0x", Text(t, "TxHash"));
+        t.Run("wait 3");
+        Assert.Equal("7", Text(t, "Allowance"));
+        Assert.False(Shown(t, "TxMessage"));
+
+        // Lowering approves the amount in the token's smallest units; reopening the panel reads it.
+        t.Run("type AllowanceAmount 3", "click LowerAllowance", "wait 3", "click User", "click User");
+        Assert.Equal(0.000000000000000003m, The<UserInfo>().GetCurrentAllowance());
+        t.Run("click RaiseAllowance", "wait 3", "click WithdrawAllowance", "wait 3");
+        Assert.Equal(0m, The<UserInfo>().GetCurrentAllowance());
+        Assert.Equal("0", Text(t, "Allowance"));
+    }
+
+    [Fact]
+    public void TheGamesListShowsTheTenNewestQueuesAndLoadsThePickedOne()
+    {
+        using var t = Player();
+        int last = 0;
+        for (int i = 0; i < 10; i++) last = Create(t, 0, "1", i == 0 ? "20" : null);
+
+        t.Run("click LoadGame", "wait 2");
+        var entries = Engine.AllObjects.Select(g => g.GetComponent<GameListEntry>()).Where(e => e != null && e.gameObject.activeInHierarchy).ToList();
+        Assert.Equal(Enumerable.Range(0, 10).Select(i => "GAME # " + (last - i)), entries.Select(e => e.idTxt.text));
+        Assert.All(entries, e => Assert.Equal(("Accepting bets", "size 2 | free slots 1 | bet 1"), (e.stateTxt.text, e.detailsTxt.text)));
+
+        t.Run("click GameEntry#3", "wait 2");
+        Assert.False(Shown(t, "LoadPanel"));
+        Assert.Equal("game ID: " + (last - 2) + " bet amount: 1", Text(t, "GameId"));
+    }
+
+    [Fact]
+    public void CreatingAGameReportsEachMissingRequirementThenLoadsItsBoard()
+    {
+        using var t = Player(fund: null);
+        t.Run("click NewGame", "select QueueSize 1", "type BetAmount 2", "click CreateOK");
+        Assert.Equal("please add some ether to your account", Text(t, "NotificationText"));
+
+        Chain("fund " + address + " 1 0");
+        t.Run("click User", "click User", "click CreateOK");
+        Assert.Matches("^please add some [A-Z]+ to your account$", Text(t, "NotificationText"));
+        Assert.DoesNotContain("ether", Text(t, "NotificationText"));
+
+        Chain("fund " + address + " 0 100");
+        t.Run("click User", "click User", "click CreateOK");
+        Assert.Equal("please increase the Allowance", Text(t, "NotificationText"));
+        Assert.True(Shown(t, "AllowancePanel"));
+
+        t.Run("click NotificationOK", "type AllowanceAmount 2", "click RaiseAllowance", "wait 3", "click CreateOK");
+        Assert.False(Shown(t, "CreatePanel"));
+        Assert.StartsWith("transaction mined\nNew Game Id: ", Text(t, "TxText"));
+        t.Run("wait 9");
+        Assert.Equal("game ID: " + Text(t, "TxText").Split(": ")[1] + " bet amount: 2", Text(t, "GameId"));
+        Assert.Single(Tokens(t, 1));
+        Assert.Equal("33.3 %", Text(t, "GreenPercent"));
+    }
+
+    [Fact]
+    public void TheBoardShowsItsSlotsPollsForBetsCountsDownAndExpires()
+    {
+        using var t = Player();
+        int id = Create(t, 1);
+        Assert.Equal(("33.3%", "X3.0", "66.7%", "X1.5"), (Text(t, "Percent1"), Text(t, "Multiplier1"), Text(t, "Percent2"), Text(t, "Multiplier2")));
+        Assert.True(Pressable(t, "Slot1") && Pressable(t, "Slot2"));
+        Assert.False(Shown(t, "Slot3"));
+
+        Chain($"join {id} 2");
+        t.Run("wait 11");
+        Assert.Single(Tokens(t, 1));
+        Assert.Single(Tokens(t, 2));
+        Assert.Matches("^3[0-9] blocks$", Text(t, "TimeoutText"));
+
+        t.Run("type LogSlot 1", "click CheckQueue", "click CheckSlot", "click CheckAvailability");
+        var log = Text(t, "LogText");
+        Assert.Contains("\nID: " + id + "\nSize: 3", log);
+        Assert.Contains("winningPrNum: 2", log.Substring(log.LastIndexOf("Player:")));
+        Assert.EndsWith("probabilityNum: 1\nis available: True\n\nprobabilityNum: 2\nis available: True", log);
+
+        Chain("mine 40");
+        t.Run("wait 11");
+        Assert.True(Shown(t, "Expired"));
+        Assert.False(Shown(t, "Timeout"));
+        Assert.False(Pressable(t, "Slot1"));
+    }
+
+    [Fact]
+    public void BettingNeedsTheAllowanceThenSendsTheBetAndTheBoardReloads()
+    {
+        using var t = Player();
+        int id = Create(t, 2, allowance: "2");
+        t.Run("click Slot3");
+        Assert.Equal("please increase allowance", Text(t, "TxText"));
+        Assert.False(Shown(t, "ConfirmBet"));
+
+        t.Run("wait 3", "type AllowanceAmount 10", "click RaiseAllowance", "wait 3", "click Slot3");
+        Assert.Single(Tokens(t, 3));
+        Assert.Equal("75.0 %", Text(t, "GreenPercent"));
+        t.Run("click ConfirmBet");
+        Assert.Equal("transaction mined", Text(t, "TxText"));
+        t.Run("wait 9");
+        Assert.Equal("1, 3, ", Text(t, "BetsOnSlots"));
+        Assert.Equal(1, Tokens(t, 3).Single().GetSlotIdx());
+        Assert.Contains($"Player: {address}\nwinningPrNum: 3", Text(t, "LogText"));
+
+        AndroidJavaObject.installedPackages = new() { "org.telegram.messenger" };
+        t.Run("click Share", "focus on");
+        AndroidJavaObject.installedPackages = new();
+        Assert.True(t.Said("Here is my Game ID: " + id + "\", package=\"org.telegram.messenger\""));
+    }
+
+    /// <summary>A game of three: the player's bet at 33.3% and two others at 66.7%, who reveal;
+    /// then the player reveals. Returns the winning slot.</summary>
+    int PlayToTheEnd(SceneTest t)
+    {
+        int id = Create(t, 1);
+        Chain($"join {id} 2");
+        Chain($"join {id} 2");
+        t.Run("wait 11");
+        var own = Tokens(t, 1).Single();
+        Assert.True(own.fxSystem.activeSelf);
+        Assert.Equal(new[] { 1, 2 }, Tokens(t, 2).Select(k => k.GetSlotIdx()));
+        Chain($"reveal {id}");
+
+        t.Run("click Token(Clone)#2");
+        Assert.Equal(Tokens(t, 2)[0].GetAddress(), Text(t, "AddressText"));
+        Assert.False(Shown(t, "BetConfirm"));
+        t.Run("click Token(Clone)#1");
+        Assert.Equal(address, Text(t, "AddressText"));
+        t.Run("click ConfirmReveal");
+        Assert.Equal(own.colorOpened, own.revealImage.color);
+        t.Run("wait 2");
+        Assert.True(Shown(t, "Spin"));
+        Assert.False(Shown(t, "Timeout"));
+        Assert.True(Engine.RunUntil(() => Pressable(t, "Spin"), 10));
+        return int.Parse(t.Output.Last(l => l.StartsWith("event 0 qID")).Split(' ')[5]);
+    }
+
+    /// <summary>The wheel texture's colour under the ball, as the spin reads it.</summary>
+    static Color UnderTheBall()
+    {
+        var spin = The<SpinController>();
+        Assert.True(Physics.Raycast(new Ray(spin.ball.position, -Vector3.up), out var hit, 0.1f, 1 << 8));
+        RenderTexture.active = spin.mainTexture;
+        var pixel = new Texture2D(1, 1);
+        pixel.ReadPixels(new Rect(hit.textureCoord.x * 512, hit.textureCoord.y * 512, 1, 1), 0, 0);
+        return pixel.GetPixel(0, 0);
+    }
+
+    [Fact]
+    public void AFullGameRevealsAndWorksOutASpinOfThePlayersOutcome()
+    {
+        using var t = Player();
+        int winner = PlayToTheEnd(t);
+        Assert.Equal(winner == 0 ? Color.green : Color.red, UnderTheBall());
+
+        t.Run($"click LoadGame", "type QueueId " + Text(t, "GameId").Split(' ')[2], "click LoadOK", "wait 2");
+        Assert.True(Tokens(t, winner == 0 ? 1 : 2).Single(k => k.GetSlotIdx() == winner).winFxSystem.activeSelf);
+    }
+
+    [Fact]
+    public void TheSpinReplaysLiveWithSoundsThenShowsTheWin()
+    {
+        using var t = Player();
+        int winner = PlayToTheEnd(t);
+        var predicted = UnderTheBall();
+        var spin = The<SpinController>();
+        t.Run("click Spin");
+        Frames(24);
+        Assert.True(Shown(t, "SpinPanel"));
+        Assert.NotEqual(Quaternion.identity, spin.rotor.rotation);
+        Assert.True(t.Said("[audio] Ball: play roll") && t.Said("[audio] BallImpact: one shot"));
+        Frames(276);
+        Assert.True(spin.ball.GetComponent<AudioSource>().volume <= 0);
+        Assert.Equal(predicted, UnderTheBall());
+        Assert.True(Tokens(t, winner == 0 ? 1 : 2).Single(k => k.GetSlotIdx() == winner).winFxSystem.activeSelf);
+
+        t.Run("click Skip", "wait 1", "click Leave");
+        Assert.False(Shown(t, "SpinPanel"));
+        int left = t.Output.Count;
+        t.Run("wait 21");
+        Assert.DoesNotContain(t.Output.Skip(left), l => l.Contains("PollBetSlot") || l.Contains("expiringInNBlocks") || l.Contains("Check Opened"));
+    }
+
+    [Fact]
+    public void ASpinIsWorkedOutForEachOutcome()
+    {
+        using var t = new SceneTest("game");
+        The<DynTexture>().OnBetOpened(25);
+        var spin = The<SpinController>();
+        foreach (var (outcome, colour) in new[] { (0, Color.red), (1, Color.green) })
+        {
+            spin.spinBtn.interactable = false;
+            spin.PedictSpin(outcome);
+            Assert.True(Engine.RunUntil(() => spin.spinBtn.interactable, 10));
+            Assert.Equal(colour, UnderTheBall());
+            spin.RunLastSim();
+            Frames(301);
+            Assert.Equal(colour, UnderTheBall());
+        }
+    }
+
+    // Runs stubs/chain/chain.js: the faucet, the other players and time.
+    static void Chain(string arguments)
+    {
+        var dir = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(dir, "stubs", "chain"))) dir = Path.GetDirectoryName(dir);
+        var info = new ProcessStartInfo("node", Path.Combine(dir, "stubs", "chain", "chain.js") + " " + arguments) { RedirectStandardOutput = true, RedirectStandardError = true };
+        using var process = Process.Start(info);
+        var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        Assert.True(process.ExitCode == 0, output);
+    }
+}

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -14,6 +13,7 @@ public static partial class Scenes
     static void Game()
     {
         AccountManager();
+        var scenes = ScenesManager();
         var canvas = UI("Canvas", null).transform;
         var controller = Obj("GameController", canvas);
         controller.tag = "GameController";
@@ -57,13 +57,15 @@ public static partial class Scenes
         game.dynamicWheelTexture = wheelTexture.GetComponent<DynTexture>();
         game.spinController = Wheel(game, wheelTexture.GetComponentInChildren<Camera>(), brg.spinButton.GetComponent<Button>());
 
+        // The spin button opens the wheel's panel and replays the spin worked out for the game.
         var spinPanel = UI("SpinPanel", canvas, active: false);
         spinPanel.Add<UI_Fade_Animator>(f => { f.duration = 0.5f; f.curve = AnimationCurve.Linear(0, 0, 1, 1); f.animateOnEnable = true; });
         Label("SpinTitle", spinPanel.transform, "the wheel");
         Button("Skip", spinPanel.transform, game.Skip);
         game.spinPanel = spinPanel;
-        brg.spinButton.GetComponent<Button>().onClick.AddListener(() => spinPanel.SetActive(true));
-        brg.spinButton.GetComponent<Button>().onClick.AddListener(game.Spin);
+        var spin = brg.spinButton.GetComponent<Button>();
+        spin.onClick.AddListener(() => spinPanel.SetActive(true));
+        spin.onClick.AddListener(game.Spin);
 
         // The token's address line, found by its tag.
         var addressPanel = UI("AddressPanel", canvas);
@@ -79,7 +81,8 @@ public static partial class Scenes
         var load = LoadPanel(canvas, game);
         Button("NewGame", board, () => create.SetActive(true));
         Button("LoadGame", board, () => load.SetActive(true));
-        Button("Leave", board, game.ExitCurrentGame, () => load.SetActive(true));
+        Button("Leave", board, game.ExitCurrentGame, () => brg.spinButton.SetActive(false));
+        Button("Home", board, scenes.LoadStartMenuScene);
         var hideStart = Event("HideStart");
         var userOpen = Event("UserOpen");
         var invokers = Obj("Invokers", canvas);
@@ -141,8 +144,7 @@ public static partial class Scenes
                 a.curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
             });
         }
-        game.placeBetConfirmButton = Button("ConfirmBet", board, game.PlaceBet).gameObject;
-        game.placeBetConfirmButton.GetComponent<Button>().onClick.AddListener(() => game.placeBetConfirmButton.SetActive(false));
+        game.placeBetConfirmButton = Button("ConfirmBet", board, game.PlaceBet, () => game.placeBetConfirmButton.SetActive(false)).gameObject;
         game.placeBetConfirmButton.SetActive(false);
 
         game.timeoutTxt = Notification("Timeout", board);
@@ -284,10 +286,10 @@ public static partial class Scenes
         return root;
     }
 
-    /// <summary>The wheel: a bowl of walls around the low ring, which turns with the rotor and
-    /// shows the wheel texture across its top (0.6 x 0.6, so the ring's texture coordinate at the
-    /// ball is the texture's point under it). A toss rolls the ball along the walls until it rests
-    /// on the ring, inside the ring's trigger.</summary>
+    /// <summary>The wheel: a bowl of walls around the low ring, which turns with the rotor. The
+    /// ring's top (0.6 x 0.6) carries the wheel texture: its texture coordinate under the ball is
+    /// the point of the camera's view. A toss rolls the ball along the walls until it rests on the
+    /// ring, inside its trigger; the toss and the rotor's turn decide the colour under it.</summary>
     static SpinController Wheel(GameController game, Camera wheelCam, Button spinButton)
     {
         var wheel = Obj("Wheel").transform;

@@ -57,14 +57,13 @@ public static partial class Scenes
         game.dynamicWheelTexture = wheelTexture.GetComponent<DynTexture>();
         game.spinController = Wheel(game, wheelTexture.GetComponentInChildren<Camera>(), brg.spinButton.GetComponent<Button>());
 
-        // The spin button opens the wheel's panel and replays the spin worked out for the game.
+        // The spin button replays the spin worked out for the game and opens the wheel's panel.
         var spinPanel = UI("SpinPanel", canvas, active: false);
         spinPanel.Add<UI_Fade_Animator>(f => { f.duration = 0.5f; f.curve = AnimationCurve.Linear(0, 0, 1, 1); f.animateOnEnable = true; });
         Label("SpinTitle", spinPanel.transform, "the wheel");
         Button("Skip", spinPanel.transform, game.Skip);
         game.spinPanel = spinPanel;
         var spin = brg.spinButton.GetComponent<Button>();
-        spin.onClick.AddListener(() => spinPanel.SetActive(true));
         spin.onClick.AddListener(game.Spin);
 
         // The token's address line, found by its tag.
@@ -323,7 +322,7 @@ public static partial class Scenes
             a.impactVelTreshold = 1f;
             a.linearVelTreshold = 0.01f;
             a.rollEvent = Sound("BallRoll", "roll");
-            a.impactEvent = Sound("BallImpact", "impact1", "impact2");
+            a.impactEvent = Composite("BallImpact", (Sound("SoftImpact", "impact-soft"), 3), (Sound("HardImpact", "impact-hard"), 1));
             a.audioSourceImpact = Obj("BallImpact", ball.transform).Add<AudioSource>();
         });
 

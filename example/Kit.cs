@@ -105,6 +105,15 @@ public static class Kit
         return e;
     }
 
+    /// <summary>A sound that plays one of its entries, picked by weight.</summary>
+    public static CompositeAudioEvent Composite(string name, params (AudioEvent sound, float weight)[] entries)
+    {
+        var e = ScriptableObject.CreateInstance<CompositeAudioEvent>();
+        e.name = name;
+        e.Entries = entries.Select(x => new CompositeAudioEvent.CompositeEntry { Event = x.sound, Weight = x.weight }).ToArray();
+        return e;
+    }
+
     /// <summary>The account holder every scene carries; the first one lives on across loads.</summary>
     public static PersistentAccountManager AccountManager() => Obj("AccountManager").Add<PersistentAccountManager>();
 

@@ -178,6 +178,8 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
 
         betSelectDropdown.AddOptions(betSelectPercentages);
+        // The refilled dropdown shows its first entry, so that is the chance sent.
+        betNumeratorNewGame = betSelectDropdown.value;
 
         ((UnityEngine.UI.Selectable)this.betSelectDropdown).interactable = true;
         
@@ -633,6 +635,8 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
                     Debug.Log("Ready To SPIN!!!");
                     spinButton.SetActive(true);
                     gameController.StopTimeoutRoutine();
+                    // The opened-poll would otherwise find the same end and work out a second spin.
+                    gameController.StopOpenedRoutine();
 
                     gameController.timeoutTxt.transform.parent.transform.parent.gameObject.SetActive(false);
 
@@ -681,11 +685,14 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
             Debug.Log("Ready To SPIN!!!");
             spinButton.SetActive(true);
             gameController.StopTimeoutRoutine();
-            // Unlike the path after a local reveal, this also stops the opened-polling routine,
-            // because this coroutine is what that routine drives.
+            // As the path after a local reveal does, this stops the opened-polling routine, which
+            // drives this coroutine.
             gameController.StopOpenedRoutine();
 
             gameController.timeoutTxt.transform.parent.transform.parent.gameObject.SetActive(false);
+
+            // Whoever reveals last, the winners are read and the spin worked out.
+            yield return StartCoroutine(CheckWiningToSpin());
         }
 
         yield return null;

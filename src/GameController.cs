@@ -288,6 +288,7 @@ public class GameController : MonoBehaviour
     public void Spin()
     {
         spinController.RunLastSim();
+        StartCoroutine(SpinCoroutine());
     }
 
     public void Skip()

@@ -69,8 +69,7 @@ public class GamesList : MonoBehaviour
 
         var allTxVarialbes = bouncyRoulletteGameService.CreateQueueIdCounterInput();
         yield return ethQueuesCounterRequest.SendRequest(allTxVarialbes, BlockParameter.CreateLatest());
-        // If the counter call fails, lastIdCount keeps its previous value (zero on first run), so
-        // the ids below may be negative.
+        // If the counter call fails, lastIdCount keeps its previous value (zero on first run).
         if (ethQueuesCounterRequest.Exception == null)
         {
             lastIdCount = (int)bouncyRoulletteGameService.DecodeQueueIdCounter(ethQueuesCounterRequest.Result);
@@ -86,7 +85,8 @@ public class GamesList : MonoBehaviour
         var idx = lastIdCount - GAMES_TO_SHOW - 1;
         int showedGames = GAMES_TO_SHOW;
 
-        while (showedGames > 0)
+        // With fewer queues than GAMES_TO_SHOW, the list stops at id 0.
+        while (showedGames > 0 && idx + showedGames >= 0)
         {
             var newGameEntry = Instantiate(gamelistEntryPrefab, scrollContent.transform);
 

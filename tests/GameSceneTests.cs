@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Nethereum.Hex.HexConvertors.Extensions;
 using Nethereum.Signer;
 using TMPro;
@@ -72,15 +75,29 @@ public class GameSceneTests
         Assert.Equal("0", Text(t, "Allowance"));
     }
 
+    static List<GameListEntry> Entries() => Engine.AllObjects.Select(g => g.GetComponent<GameListEntry>()).Where(e => e != null && e.gameObject.activeInHierarchy).ToList();
+
     [Fact]
     public void TheGamesListShowsTheTenNewestQueuesAndLoadsThePickedOne()
     {
+        // A freshly started chain holds fewer than ten games: all are listed, newest first, and
+        // the list plays its animation.
+        using (new FreshChain())
+        using (var fresh = Player())
+        {
+            for (int i = 0; i < 2; i++) Create(fresh, 0, "1", i == 0 ? "20" : null);
+            int from = fresh.Output.Count;
+            fresh.Run("click LoadGame", "wait 2");
+            Assert.Equal(new[] { "GAME # 1", "GAME # 0" }, Entries().Select(e => e.idTxt.text));
+            Assert.Contains("SequenceForward", fresh.Output.Skip(from));
+        }
+
         using var t = Player();
         int last = 0;
         for (int i = 0; i < 10; i++) last = Create(t, 0, "1", i == 0 ? "20" : null);
 
         t.Run("click LoadGame", "wait 2");
-        var entries = Engine.AllObjects.Select(g => g.GetComponent<GameListEntry>()).Where(e => e != null && e.gameObject.activeInHierarchy).ToList();
+        var entries = Entries();
         Assert.Equal(Enumerable.Range(0, 10).Select(i => "GAME # " + (last - i)), entries.Select(e => e.idTxt.text));
         Assert.All(entries, e => Assert.Equal(("Accepting bets", "size 2 | free slots 1 | bet 1"), (e.stateTxt.text, e.detailsTxt.text)));
 
@@ -106,6 +123,8 @@ public class GameSceneTests
         Assert.Equal("please increase the Allowance", Text(t, "NotificationText"));
         Assert.True(Shown(t, "AllowancePanel"));
 
+        // After a size change the chance sent is the first one the refilled list shows.
+        t.Run("select QueueSize 2", "select WinChance 2", "select QueueSize 1");
         t.Run("click NotificationOK", "type AllowanceAmount 2", "click RaiseAllowance", "wait 3", "click CreateOK");
         Assert.False(Shown(t, "CreatePanel"));
         Assert.StartsWith("transaction mined\nNew Game Id: ", Text(t, "TxText"));
@@ -168,9 +187,9 @@ public class GameSceneTests
         Assert.True(t.Said("Here is my Game ID: " + id + "\", package=\"org.telegram.messenger\""));
     }
 
-    /// <summary>A game of three: the player's bet at 33.3% and two others at 66.7%, who reveal;
-    /// then the player reveals. Returns the winning slot.</summary>
-    int PlayToTheEnd(SceneTest t)
+    /// <summary>A game of three: the player's bet at 33.3% and two others at 66.7%, who reveal
+    /// before the player, or after, when the board's poll finds the end. Returns the winning slot.</summary>
+    int PlayToTheEnd(SceneTest t, bool othersRevealLast = false)
     {
         int id = Create(t, 1);
         Chain($"join {id} 2");
@@ -179,7 +198,7 @@ public class GameSceneTests
         var own = Tokens(t, 1).Single();
         Assert.True(own.fxSystem.activeSelf);
         Assert.Equal(new[] { 1, 2 }, Tokens(t, 2).Select(k => k.GetSlotIdx()));
-        Chain($"reveal {id}");
+        if (!othersRevealLast) Chain($"reveal {id}");
 
         t.Run("click Token(Clone)#2");
         Assert.Equal(Tokens(t, 2)[0].GetAddress(), Text(t, "AddressText"));
@@ -189,6 +208,8 @@ public class GameSceneTests
         t.Run("click ConfirmReveal");
         Assert.Equal(own.colorOpened, own.revealImage.color);
         t.Run("wait 2");
+        if (othersRevealLast) Chain($"reveal {id}");
+        if (othersRevealLast) t.Run("wait 10");
         Assert.True(Shown(t, "Spin"));
         Assert.False(Shown(t, "Timeout"));
         Assert.True(Engine.RunUntil(() => Pressable(t, "Spin"), 10));
@@ -210,7 +231,7 @@ public class GameSceneTests
     public void AFullGameRevealsAndWorksOutASpinOfThePlayersOutcome()
     {
         using var t = Player();
-        int winner = PlayToTheEnd(t);
+        int winner = PlayToTheEnd(t, othersRevealLast: true);
         Assert.Equal(winner == 0 ? Color.green : Color.red, UnderTheBall());
 
         t.Run($"click LoadGame", "type QueueId " + Text(t, "GameId").Split(' ')[2], "click LoadOK", "wait 2");
@@ -224,15 +245,20 @@ public class GameSceneTests
         int winner = PlayToTheEnd(t);
         var predicted = UnderTheBall();
         var spin = The<SpinController>();
+        // A token the figure has not read yet.
+        Chain("fund " + address + " 0 1");
         t.Run("click Spin");
         Frames(24);
         Assert.True(Shown(t, "SpinPanel"));
         Assert.NotEqual(Quaternion.identity, spin.rotor.rotation);
-        Assert.True(t.Said("[audio] Ball: play roll") && t.Said("[audio] BallImpact: one shot"));
+        Assert.True(t.Said("[audio] Ball: play roll"));
+        Assert.Contains(t.Output, l => l.StartsWith("[audio] BallImpact: one shot impact-"));
         Frames(276);
         Assert.True(spin.ball.GetComponent<AudioSource>().volume <= 0);
         Assert.Equal(predicted, UnderTheBall());
         Assert.True(Tokens(t, winner == 0 ? 1 : 2).Single(k => k.GetSlotIdx() == winner).winFxSystem.activeSelf);
+        // The user's token figure is the chain's: the winner takes the pot of three bets of 2.
+        Assert.Equal(winner == 0 ? "105" : "99", Text(t, "Tokens"));
 
         t.Run("click Skip", "wait 1", "click Leave");
         Assert.False(Shown(t, "SpinPanel"));
@@ -259,12 +285,46 @@ public class GameSceneTests
         }
     }
 
-    // Runs stubs/chain/chain.js: the faucet, the other players and time.
-    static void Chain(string arguments)
+    static string ChainScript()
     {
         var dir = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(dir, "stubs", "chain"))) dir = Path.GetDirectoryName(dir);
-        var info = new ProcessStartInfo("node", Path.Combine(dir, "stubs", "chain", "chain.js") + " " + arguments) { RedirectStandardOutput = true, RedirectStandardError = true };
+        return Path.Combine(dir, "stubs", "chain", "chain.js");
+    }
+
+    /// <summary>A freshly started chain (the README's start) on a free port, which the requests
+    /// and the chain script use until it is disposed.</summary>
+    sealed class FreshChain : IDisposable
+    {
+        readonly Process node;
+        readonly string main = Environment.GetEnvironmentVariable("ETH_NODE_URL");
+
+        public FreshChain()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var info = new ProcessStartInfo("node", ChainScript() + " start") { RedirectStandardOutput = true };
+            info.Environment["CHAIN_PORT"] = port.ToString();
+            node = Process.Start(info);
+            while (!node.StandardOutput.ReadLine().StartsWith("chain ready")) { }
+            Environment.SetEnvironmentVariable("ETH_NODE_URL", "http://127.0.0.1:" + port);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("ETH_NODE_URL", main);
+            node.Kill();
+            node.WaitForExit();
+            node.Dispose();
+        }
+    }
+
+    // Runs stubs/chain/chain.js: the faucet, the other players and time.
+    static void Chain(string arguments)
+    {
+        var info = new ProcessStartInfo("node", ChainScript() + " " + arguments) { RedirectStandardOutput = true, RedirectStandardError = true };
         using var process = Process.Start(info);
         var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
         process.WaitForExit();

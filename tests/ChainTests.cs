@@ -163,13 +163,19 @@ namespace Tests
                     Run(inner);
         }
 
-        // Runs stubs/chain/chain.js with the arguments; the node's other players, faucet and time.
-        internal static string Chain(string arguments)
+        // The path of stubs/chain/chain.js, found upwards from the test build.
+        internal static string Script()
         {
             var dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs", "chain")))
                 dir = Path.GetDirectoryName(dir);
-            var info = new ProcessStartInfo("node", Path.Combine(dir, "stubs", "chain", "chain.js") + " " + arguments)
+            return Path.Combine(dir, "stubs", "chain", "chain.js");
+        }
+
+        // Runs stubs/chain/chain.js with the arguments; the node's other players, faucet and time.
+        internal static string Chain(string arguments)
+        {
+            var info = new ProcessStartInfo("node", Script() + " " + arguments)
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,

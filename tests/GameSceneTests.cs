@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -11,6 +10,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.ChainTests;
 
 /// <summary>
 /// The game scene as a new user plays it against the local chain (ETH_NODE_URL): an account in the
@@ -208,8 +208,11 @@ public class GameSceneTests
         t.Run("click ConfirmReveal");
         Assert.Equal(own.colorOpened, own.revealImage.color);
         t.Run("wait 2");
-        if (othersRevealLast) Chain($"reveal {id}");
-        if (othersRevealLast) t.Run("wait 10");
+        if (othersRevealLast)
+        {
+            Chain($"reveal {id}");
+            t.Run("wait 10");
+        }
         Assert.True(Shown(t, "Spin"));
         Assert.False(Shown(t, "Timeout"));
         Assert.True(Engine.RunUntil(() => Pressable(t, "Spin"), 10));
@@ -285,13 +288,6 @@ public class GameSceneTests
         }
     }
 
-    static string ChainScript()
-    {
-        var dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "stubs", "chain"))) dir = Path.GetDirectoryName(dir);
-        return Path.Combine(dir, "stubs", "chain", "chain.js");
-    }
-
     /// <summary>A freshly started chain (the README's start) on a free port, which the requests
     /// and the chain script use until it is disposed.</summary>
     sealed class FreshChain : IDisposable
@@ -305,7 +301,7 @@ public class GameSceneTests
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            var info = new ProcessStartInfo("node", ChainScript() + " start") { RedirectStandardOutput = true };
+            var info = new ProcessStartInfo("node", Script() + " start") { RedirectStandardOutput = true };
             info.Environment["CHAIN_PORT"] = port.ToString();
             node = Process.Start(info);
             while (!node.StandardOutput.ReadLine().StartsWith("chain ready")) { }
@@ -319,15 +315,5 @@ public class GameSceneTests
             node.WaitForExit();
             node.Dispose();
         }
-    }
-
-    // Runs stubs/chain/chain.js: the faucet, the other players and time.
-    static void Chain(string arguments)
-    {
-        var info = new ProcessStartInfo("node", ChainScript() + " " + arguments) { RedirectStandardOutput = true, RedirectStandardError = true };
-        using var process = Process.Start(info);
-        var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-        process.WaitForExit();
-        Assert.True(process.ExitCode == 0, output);
     }
 }

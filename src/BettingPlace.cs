@@ -65,7 +65,7 @@ public class BettingPlace : MonoBehaviour
             GameManager.canBet = false;
             GameManager.gmInstance.dynTextureBehavior.OnBetOpened(percentage);
         }
-        else if (!activeBet && !GameManager.canBet)
+        else if (!activeBet && !GameManager.canBet && BalanceManager.getInstance().balance >= chipValue)
         {
             Debug.Log("move the bet here");
             BetHistoryManager.getInstance().ClearBets();

@@ -87,7 +87,8 @@ public class BettingPlace_LMP : MonoBehaviour {
             GameManager_LMP.gmInstance.mpPanel.UpdatePlayerBalances(percentage,winCoeficient);
            
         }
-        else if(!activeBet && !GameManager_LMP.canBet) {
+        else if(!activeBet && !GameManager_LMP.canBet
+            && BalanceManager.getInstance().balance >= selectedValue) {
             if (!HaveSlot())
                 return;
 
@@ -194,9 +195,9 @@ public class BettingPlace_LMP : MonoBehaviour {
         chipStacks = new ChipStack[_positions];
         for(int i = 0; i < _positions; i++) {
             chipStackGameObject = Instantiate(Resources.Load<GameObject>("chipstack"));
-            // Stacks are spaced one unit apart along forward, with an offset of -1.5 so four
-            // positions centre on the slot.
-            chipStackGameObject.transform.position = transform.position+Vector3.forward*(i-1.5f);
+            // Stacks are spaced one unit apart along forward, offset by half the row so they centre
+            // on the slot; four positions start at -1.5.
+            chipStackGameObject.transform.position = transform.position+Vector3.forward*(i-(_positions-1)*0.5f);
             chipStackGameObject.transform.parent = transform.parent;
             chipStacks[i] = chipStackGameObject.GetComponent<ChipStack>();
         }

@@ -95,6 +95,7 @@ public class MouseOrbitImproved : MonoBehaviour {
 						lastZoomPositions = newPositions;
 					}
 				}
+				else wasZoomingLastFrame = false;
 			}
 			
 			// The camera sits distance units behind the target along the rotated -Z axis.

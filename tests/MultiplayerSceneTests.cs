@@ -83,6 +83,8 @@ public class MultiplayerSceneTests
         using var t = Start();
         t.Run("click Place1");
         Assert.Equal("player 1 | balance 10.0 | bet 75.0%", Rows[0].text);
+        t.Run("click blackchip", "click Place2", "click bluechip");
+        Assert.Equal(new[] { 1, 0 }, new[] { Stacks(t, 1)[0], Stacks(t, 2)[0] });
         t.Run("click Undo");
         Assert.Equal(0, Stacks(t, 1)[0]);
         t.Run("click Place2", "click Clear");

@@ -46,6 +46,10 @@ public class RouletteSceneTests
         var camera = Camera.main.transform;
         Assert.InRange(camera.eulerAngles.y, 30, 40);
         Assert.Equal(12, Vector3.Distance(camera.position, t.Find("Wheel").transform.position), 2);
+        // On a phone a pinch zooms; a new pinch starts from its own spread, not the last one's.
+        Camera.main.GetComponent<MouseOrbitImproved>().onMobile = true;
+        t.Run("touches 0 0 100 0", "touches 0 0 110 0", "touches", "touches 0 0 300 0");
+        Assert.Equal(11, Vector3.Distance(camera.position, t.Find("Wheel").transform.position), 2);
 
         t.Run("click Place3", "click Confirm", "click Spin");
         Assert.True(t.Said("[page] shows the approveBet button"));
@@ -96,6 +100,8 @@ public class RouletteSceneTests
         t.Run("click bluechip", "click Place1", "click Place2");
         Assert.Equal(new[] { 0, 10 }, new[] { Stack(t, 1), Stack(t, 2) });
         Assert.Equal(0.5f, t.Find("WinShare").GetComponent<Image>().fillAmount, 3);
+        t.Run("click blackchip", "click Place3", "click bluechip");
+        Assert.Equal(new[] { 10, 0 }, new[] { Stack(t, 2), Stack(t, 3) });
 
         t.Run("click Place2");
         Assert.True(t.Find("BetPanel").activeSelf);

@@ -34,6 +34,7 @@ public class FitInScreen : MonoBehaviour
             print("X converted: " + myRT.
                 TransformPoint(myRT.rect.center).x + "X conv: " + myRT.
                 TransformPoint(myRT.rect.center).y);
+            StartCoroutine(SlideInView());
         }
     }
 
@@ -57,8 +58,7 @@ public class FitInScreen : MonoBehaviour
                 TransformPoint(myRT.rect.center).y);
             print("W X: " + myRT.position.x + "W Y" + myRT.
                 position.y);
-            // Only Start and later enables are checked; the first enable returns early and never
-            // slides.
+            // The first enable returns early; Start checks and slides in its place.
             StartCoroutine(SlideInView());
         }
     }
@@ -69,12 +69,13 @@ public class FitInScreen : MonoBehaviour
         myRT.GetWorldCorners(corners);
 
         // One corner outside the screen is enough to count the whole rect as overflowing.
+        isObjectOverflowing = false;
         for (int i = 0; i < corners.Length; i++)
         {
             // Checks if any corner is outside the screen
             if (!screenRect.Contains(corners[i]))
             {
-                // The flag is never reset, so once set every later enable slides again.
+                // Cleared before the loop, so a rect back on screen does not slide again.
                 isObjectOverflowing = true;
                 break;
             }
@@ -84,7 +85,7 @@ public class FitInScreen : MonoBehaviour
     IEnumerator SlideInView()
     {
         // The speed at which objects will slide into position
-        while (Mathf.Abs(screenCenter.x - myRT.position.x) > 0.5f)
+        while (Mathf.Abs(screenCenter.x - myRT.position.x) > 0.5f || Mathf.Abs(screenCenter.y - myRT.position.y) > 0.5f)
         {
             // Each frame covers a deltaTime times 0.5 share of the remaining distance, e.g. 0.008
             // at 60 fps.

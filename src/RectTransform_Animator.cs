@@ -59,8 +59,8 @@ public class RectTransform_Animator : UI_AnimatorBase
 
     public override void ShowAnimation()
     {
-        // Calling this while an animation is running starts a second coroutine that shares the
-        // same timer, so the two add time together and both finish sooner.
+        // A running slide is stopped first, as it would share the timer with this one.
+        StopAllCoroutines();
         timer = 0.0f;
         animatedVector = startPosition;
         StartCoroutine(ShowCoroutine());
@@ -68,6 +68,7 @@ public class RectTransform_Animator : UI_AnimatorBase
 
     public override void HideAnimation()
     {
+        StopAllCoroutines();
         timer = 0.0f;
         animatedVector = endPosition;
         StartCoroutine(HideCoroutine());

@@ -146,7 +146,7 @@ public class UI_AnimatorSequence : MonoBehaviour
 
     IEnumerator SequenceForward()
     {
-        yield return waitBefore; //Delay before animation
+        yield return waitBefore ?? new WaitForSeconds(delayBefore); //Delay before animation
         for (int i = 0; i < numberOfSequenceSteps; i++)
         {
             // Steps are read by position in the dictionary's enumeration order, so the sequence

@@ -31,12 +31,14 @@ public class UI_Fade_Animator : UI_AnimatorBase
 
     public override void ShowAnimation()
     {
+        StopAllCoroutines();
         timer = 0.0f;
         StartCoroutine(FadeCoroutine(0.0f, 1.0f));
     }
 
     public override void HideAnimation()
     {
+        StopAllCoroutines();
         timer = 0.0f;
         StartCoroutine(FadeCoroutine(1.0f, 0.0f));
     }

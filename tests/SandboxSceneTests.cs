@@ -84,12 +84,16 @@ public class SandboxSceneTests
         t.Run("wait 1");
         Assert.Equal(turned + 90, spinner.localEulerAngles.z, 2);
 
-        // Partly off screen it stays put until it is enabled again.
-        Assert.Equal(1240, fit.position.x);
-        t.Run("click TogglePanel", "click TogglePanel", "wait 1");
+        // Partly off screen from the start, it slides into view.
         var corners = new Vector3[4];
         fit.GetWorldCorners(corners);
         Assert.All(corners, c => Assert.InRange(c.x, 0, 1280));
+        // Centred across but over the top edge when enabled again, it slides down.
+        t.Run("click TogglePanel");
+        fit.anchoredPosition = new Vector2(0, 300);
+        t.Run("click TogglePanel", "wait 1");
+        fit.GetWorldCorners(corners);
+        Assert.All(corners, c => Assert.InRange(c.y, 0, 720));
 
         var line = t.Find("Line").GetComponent<UILine>().line;
         t.Run("click DrawLine", "wait 0.5");

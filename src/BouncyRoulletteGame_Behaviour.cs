@@ -131,7 +131,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         byte qSize = Byte.Parse(_qStr);
         byte wpNumerator = 1;
 
-        StartCoroutine(GetCreateQueueRequest(PersistentAccountManager.accountManager.GetPublicAddress(), qSize, betAmountNewGame, wpNumerator));
+        StartCoroutine(GetCreateQueueRequest(PersistentAccountManager.accountManager.GetPublicAddress(), qSize, Nethereum.Util.UnitConversion.Convert.ToWei((decimal)betAmountNewGame, 18), wpNumerator));
         if(showLog)scrollLog.SetActive(true);
     }
 
@@ -143,7 +143,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         byte qSize = Byte.Parse(_q_size);
         byte wpNumerator = 1;
 
-        StartCoroutine(GetCreateQueueRequest(PersistentAccountManager.accountManager.GetPublicAddress(), qSize, betAmountNewGame, wpNumerator));
+        StartCoroutine(GetCreateQueueRequest(PersistentAccountManager.accountManager.GetPublicAddress(), qSize, Nethereum.Util.UnitConversion.Convert.ToWei((decimal)betAmountNewGame, 18), wpNumerator));
         if(showLog)scrollLog.SetActive(true);
     }
 
@@ -254,12 +254,14 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         Debug.Log("_betAmt : " + _betAmt);
 
 
+        queueStateEvent = null;
         yield return GetCreateQueueRequest(PersistentAccountManager.accountManager.GetPublicAddress(), queSizeNewGame, _betAmt, _betNum);
+        // queueStateEvent is assigned inside GetCreateQueueRequest only when the transaction
+        // succeeds and is mined, so without it no game was created.
+        if(queueStateEvent == null) yield break;
 
         //Assign QueueID
         gameController.UpdateWheelTextureOnNewGame(betNumerator);
-        // queueStateEvent is assigned inside GetCreateQueueRequest only when the transaction
-        // succeeds and is mined. This line reads whatever value that run left.
         gameController.SetQueueID(queueStateEvent.QueueID);
         gameController.LoadBoard();
         yield return null;
@@ -452,7 +454,16 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
                 var transactionReceipt = transactionPollingService.Result;
                 
-                var queueStateChangedOutput = transactionReceipt.DecodeAllEvents<BouncyRoulletteGameService.QueueStateChanged>();
+                var queueStateChangedOutput = transactionReceipt?.DecodeAllEvents<BouncyRoulletteGameService.QueueStateChanged>();
+
+                // A failed poll leaves no receipt, and a reverted transaction has no events.
+                if(queueStateChangedOutput == null || queueStateChangedOutput.Count == 0)
+                {
+                    print("ERROR transaction failed");
+                    logTXT.text = logTXT.text + "\n\nERROR transaction failed";
+                    transactionMessage.SetMessageText("ERROR transaction failed");
+                    yield break;
+                }
 
                 // The first QueueStateChanged event decoded from the receipt is taken as the newly
                 // created queue.
@@ -530,6 +541,14 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
                 var transactionPollingService = new Nethereum.JsonRpc.UnityClient.TransactionReceiptPollingRequest(_url);
                 yield return transactionPollingService.PollForReceipt(createQueueTransactionHash, 2);
 
+                if(transactionPollingService.Exception != null)
+                {
+                    print("ERROR " + transactionPollingService.Exception.Message);
+                    logTXT.text = logTXT.text + "\n\n" + transactionPollingService.Exception.Message;
+                    transactionMessage.SetMessageText("ERROR " + transactionPollingService.Exception.Message);
+                    yield break;
+                }
+
                 print("Transaction mined");
                 logTXT.text = logTXT.text + "\n\nTransaction mined";
                 transactionMessage.SetHashTxt(createQueueTransactionHash);
@@ -605,7 +624,17 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
                 var transactionReceipt = transactionPollingService.Result;
                 
-                var commitmentOpenedOuput = transactionReceipt.DecodeAllEvents<BouncyRoulletteGameService.CommitmentOpened>();
+                var commitmentOpenedOuput = transactionReceipt?.DecodeAllEvents<BouncyRoulletteGameService.CommitmentOpened>();
+
+                // A failed poll leaves no receipt, and a reveal that reverted or found the game timed
+                // out opens no slot.
+                if(commitmentOpenedOuput == null || commitmentOpenedOuput.Count == 0)
+                {
+                    print("ERROR transaction failed");
+                    logTXT.text = logTXT.text + "\n\nERROR transaction failed";
+                    transactionMessage.SetMessageText("ERROR transaction failed");
+                    yield break;
+                }
 
                 // The first CommitmentOpened event in the receipt gives the slot that was
                 // revealed.

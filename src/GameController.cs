@@ -74,7 +74,7 @@ public class GameController : MonoBehaviour
 
     List<RandHashUtils.RandHashPair> randHashPairsList;
     byte[] currentRandomness;
-    int currentSlotID;
+    int currentSlotID = -1;
 
     WaitForSeconds queueReadyWait = new WaitForSeconds(0.5f);
     int PollForNewBetsCount;
@@ -447,7 +447,8 @@ public class GameController : MonoBehaviour
     {
 
         bool found = false;
-        slotsCounter = 0;
+        // Its own counter, as a board load running meanwhile steps the field.
+        int slotsCounter = 0;
         // The scan also stops once pollFlag is cleared, so placing a bet or a timeout can end a
         // sweep partway through.
         while (slotsCounter < _qData.Size && pollFlag)
@@ -652,7 +653,7 @@ public class GameController : MonoBehaviour
             if (lastId != -1) { betSlots[lastId].DeactivateToken(); }
             lastId = id;
             // persistentLastId is kept after the board reloads, because LoadBoard resets lastId to
-            // -1. SetupSpin uses it to decide whether the local pick won.
+            // -1. It is the slot button's index, not the bet's slot in the queue.
             persistentLastId = id;
             placeBetConfirmButton.SetActive(true);
             dynamicWheelTexture.OnBetOpened(betSlots[id].GetPercent()); // update on wheel texture
@@ -730,10 +731,10 @@ public class GameController : MonoBehaviour
         for (int i = 0; i < lastWinSlot.Length; i++)
         {
             lastWinSlot[i] = (int)slotIndex[i];
-            // If the local pick is among the winners, a winning spin is predicted at once.
-            // Otherwise each winner's percent is compared with the percent last drawn on the
-            // wheel.
-            if (persistentLastId == lastWinSlot[i])
+            // If the queue slot the player revealed is among the winners, a winning spin is
+            // predicted at once. Otherwise each winner's percent is compared with the percent last
+            // drawn on the wheel.
+            if (currentSlotID == lastWinSlot[i])
             {
                 spinController.PedictSpin(1);
                 return;

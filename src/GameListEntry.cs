@@ -60,7 +60,7 @@ public class GameListEntry : MonoBehaviour
         number = _id;
     }
 
-    public void SetDetails(int _size, int _slots, int _bet)
+    public void SetDetails(int _size, int _slots, decimal _bet)
     {
         // Size 4, 2 free slots and bet 10 display as "size 4 | free slots 2 | bet 10".
         detailsTxt.text = SIZE + _size + SPACE + FREE + _slots + SPACE + BET + _bet;

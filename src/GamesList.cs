@@ -93,9 +93,9 @@ public class GamesList : MonoBehaviour
             //Check if queue with ID is in use
             var qID = idx + showedGames;
 
-            // A failed request leaves queuesData holding the previous queue's values, so the entry
-            // repeats them.
+            // A failed request leaves no queue data, and the entry is dropped.
             yield return CheckQueueWithIDRequest(qID.ToString());
+            if (queuesData == null) { Destroy(newGameEntry.gameObject); showedGames--; continue; }
 
             newGameEntry.SetID((int)queuesData.ID);
             newGameEntry.SetState(queuesData.State);
@@ -106,6 +106,7 @@ public class GamesList : MonoBehaviour
             if ((int)queuesData.State == 0)
             {
                 yield return CheckSlotsAvailabilityRequest(qID.ToString());
+                if (availabilityData == null) { Destroy(newGameEntry.gameObject); showedGames--; continue; }
                 for (int i = 0; i < availabilityData.SlotsAvailabilityList.Count; i++)
                 {
                     if (availabilityData.SlotsAvailabilityList[i])
@@ -115,7 +116,7 @@ public class GamesList : MonoBehaviour
 
             //Set details
             var _amount_per_bet = Nethereum.Util.UnitConversion.Convert.FromWei(queuesData.BetAmount, 18);
-            newGameEntry.SetDetails(queuesData.Size, numOfSlots, (int)_amount_per_bet);
+            newGameEntry.SetDetails(queuesData.Size, numOfSlots, _amount_per_bet);
             newGameEntry.gamesList = this;
 
             gameEntries.Add(newGameEntry);
@@ -147,6 +148,7 @@ public class GamesList : MonoBehaviour
         }
         else
         {
+            queuesData = null;
             print("Error Checking Queue with ID: " + ethGetQueue.Exception.Message);
         }
     }
@@ -163,6 +165,7 @@ public class GamesList : MonoBehaviour
         }
         else
         {
+            availabilityData = null;
             print("Error getting AvailabilityRequest: " + ethGetAvail.Exception.Message);
         }
     }

@@ -162,6 +162,7 @@ public class SpinController : MonoBehaviour
                 tex.Apply();
                 RenderTexture.active = null; //can help avoid errors 
                 Color pixelValue = tex.GetPixel(0, 0);
+                Destroy(tex);
                 print("x=" + position.x + ",y=" + position.y + " " + pixelValue);
 
                 // Outcome 0 means red, outcome 1 green; any other value never matches.

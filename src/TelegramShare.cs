@@ -95,6 +95,8 @@ public class TelegramShare : MonoBehaviour
         var chooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, "Share your Bouncy Coin Roulette Game ID");
         currentActivity.Call("startActivity", chooser);
 
+        // The share activity takes the focus first.
+        yield return new WaitUntil(() => !isFocus);
         // WaitUntil the player come back to our app
         yield return new WaitUntil(() => { var cond = isFocus; return cond; });
 

@@ -84,8 +84,8 @@ public class UserInfo : MonoBehaviour
 
     public void DecreaseAllowance(string _amount)
     {
-        // BigInteger.Parse throws on empty or non-numeric text before any coroutine starts. Unlike
-        // the increase path, this amount goes to the contract without a wei conversion.
+        // BigInteger.Parse throws on empty or non-numeric text before any coroutine starts. Like
+        // the increase path, the whole-token amount is converted to wei before it is sent.
         StartCoroutine(GetDecreaseApprovalRequest(BigInteger.Parse(_amount), PersistentAccountManager.accountManager.publicAddress));
     }
 
@@ -230,6 +230,13 @@ public class UserInfo : MonoBehaviour
         // only appears after inclusion.
         yield return transactionReceiptPollingRequest.PollForReceipt(hash, 2f);
 
+        if (transactionReceiptPollingRequest.Exception != null)
+        {
+            MonoBehaviour.print("ERROR " + transactionReceiptPollingRequest.Exception.Message);
+            transactionMessage.SetMessageText("ERROR " + transactionReceiptPollingRequest.Exception.Message);
+            yield break;
+        }
+
         MonoBehaviour.print("Transaction mined");
         transactionMessage.SetHashTxt(hash);
         transactionMessage.SetMessageText("transaction mined");
@@ -246,9 +253,8 @@ public class UserInfo : MonoBehaviour
         if (PersistentAccountManager.accountManager.GetPKey() != null)
             privateKey = PersistentAccountManager.accountManager.GetPKey();
 
-        // The amount is passed straight through without ToWei, so it is taken in the token's
-        // smallest units.
-        var input = bouncyTokenService.CreateApproveInput(amount, address);
+        // Scales the whole-token amount by 10^18, as the increase path does.
+        var input = bouncyTokenService.CreateApproveInput(UnitConversion.Convert.ToWei((decimal)amount), address);
 
         var signedRequest = new TransactionSignedUnityRequest(_url, privateKey, address);
 
@@ -273,6 +279,13 @@ public class UserInfo : MonoBehaviour
 
         var transactionReceiptPollingRequest = new TransactionReceiptPollingRequest(_url);
         yield return transactionReceiptPollingRequest.PollForReceipt(hash, 2f);
+
+        if (transactionReceiptPollingRequest.Exception != null)
+        {
+            MonoBehaviour.print("ERROR " + transactionReceiptPollingRequest.Exception.Message);
+            transactionMessage.SetMessageText("ERROR " + transactionReceiptPollingRequest.Exception.Message);
+            yield break;
+        }
 
         MonoBehaviour.print("Transaction mined");
         transactionMessage.SetHashTxt(hash);

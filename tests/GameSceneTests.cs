@@ -67,9 +67,10 @@ public class GameSceneTests
         Assert.Equal("7", Text(t, "Allowance"));
         Assert.False(Shown(t, "TxMessage"));
 
-        // Lowering approves the amount in the token's smallest units; reopening the panel reads it.
+        // Lowering approves the amount in whole tokens, as raising does; reopening the panel reads it.
         t.Run("type AllowanceAmount 3", "click LowerAllowance", "wait 3", "click User", "click User");
-        Assert.Equal(0.000000000000000003m, The<UserInfo>().GetCurrentAllowance());
+        Assert.Equal(3m, The<UserInfo>().GetCurrentAllowance());
+        Assert.Equal("3", Text(t, "Allowance"));
         t.Run("click RaiseAllowance", "wait 3", "click WithdrawAllowance", "wait 3");
         Assert.Equal(0m, The<UserInfo>().GetCurrentAllowance());
         Assert.Equal("0", Text(t, "Allowance"));
@@ -104,6 +105,13 @@ public class GameSceneTests
         t.Run("click GameEntry#3", "wait 2");
         Assert.False(Shown(t, "LoadPanel"));
         Assert.Equal("game ID: " + (last - 2) + " bet amount: 1", Text(t, "GameId"));
+
+        // With the node out of reach no queue is read, and no entry repeats one read before.
+        var node = Environment.GetEnvironmentVariable("ETH_NODE_URL");
+        Environment.SetEnvironmentVariable("ETH_NODE_URL", "http://127.0.0.1:9");
+        t.Run("click LoadGame", "wait 2");
+        Environment.SetEnvironmentVariable("ETH_NODE_URL", node);
+        Assert.Empty(Entries());
     }
 
     [Fact]
@@ -132,6 +140,12 @@ public class GameSceneTests
         Assert.Equal("game ID: " + Text(t, "TxText").Split(": ")[1] + " bet amount: 2", Text(t, "GameId"));
         Assert.Single(Tokens(t, 1));
         Assert.Equal("33.3 %", Text(t, "GreenPercent"));
+
+        // A game the chain refuses (more tokens than the user holds) loads no board.
+        int from = t.Output.Count;
+        t.Run("type AllowanceAmount 150", "click RaiseAllowance", "wait 3", "click NewGame", "type BetAmount 150", "click CreateOK", "wait 9");
+        Assert.StartsWith("ERROR ", Text(t, "TxText"));
+        Assert.DoesNotContain(t.Output.Skip(from), l => l.StartsWith("CheckQueueWithID"));
     }
 
     [Fact]
@@ -239,6 +253,53 @@ public class GameSceneTests
 
         t.Run($"click LoadGame", "type QueueId " + Text(t, "GameId").Split(' ')[2], "click LoadOK", "wait 2");
         Assert.True(Tokens(t, winner == 0 ? 1 : 2).Single(k => k.GetSlotIdx() == winner).winFxSystem.activeSelf);
+    }
+
+    /// <summary>The slot the game contract draws once every slot is open (Game.sol's _finish): the
+    /// hash of the revealed values in slot order, the player's first, against the numerators.</summary>
+    static int Winner(int id, string own, params int[] numerators)
+    {
+        var state = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Script()), "state", $"queue-{id}.json");
+        var others = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(state)).RootElement.EnumerateArray().Select(p => p.GetProperty("randomness").GetString());
+        var hash = new Nethereum.Util.Sha3Keccack().CalculateHash(others.Prepend(own).SelectMany(r => r.HexToByteArray()).ToArray());
+        var r = new System.Numerics.BigInteger(hash, isUnsigned: true, isBigEndian: true) % numerators.Sum();
+        int w = 0;
+        while (r >= numerators[w]) r -= numerators[w++];
+        return w;
+    }
+
+    [Fact]
+    public void ARevealThatOpensNothingFailsAndAnotherPlayersWinIsNotTheViewers()
+    {
+        int id, winner;
+        using (var t = Player())
+        {
+            // A reveal past the opening timeout opens no slot, and says so.
+            int late = Create(t, 0);
+            Chain($"join {late} 1");
+            t.Run("wait 11");
+            Chain("mine 40");
+            t.Run("click Token(Clone)#1", "click ConfirmReveal");
+            Assert.Equal("ERROR transaction failed", Text(t, "TxText"));
+
+            // A game of three that the player reveals in, whose winner is known before the others reveal.
+            id = Create(t, 1);
+            var own = t.Output.Last(l => l.StartsWith("RANDOMNESS: ")).Split(' ')[1];
+            Chain($"join {id} 2");
+            Chain($"join {id} 2");
+            t.Run("wait 11", "click Token(Clone)#1", "click ConfirmReveal", "wait 2");
+            winner = Winner(id, own, 1, 2, 2);
+        }
+
+        // Another user picks, in a game of their own, the slot button whose index is the winner's
+        // slot, then watches that game end: the spin worked out for them is a loss.
+        using var v = Player();
+        Create(v, 3);
+        v.Run($"click Slot{winner + 1}", "click LoadGame", $"type QueueId {id}", "click LoadOK", "wait 2");
+        Chain($"reveal {id}");
+        v.Run("wait 11");
+        Assert.True(Engine.RunUntil(() => Pressable(v, "Spin"), 10));
+        Assert.Equal(Color.red, UnderTheBall());
     }
 
     [Fact]

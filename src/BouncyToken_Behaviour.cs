@@ -145,10 +145,14 @@ public class BouncyToken_Behaviour : MonoBehaviour
             //create a poll to get the receipt when it is mined
             var transactionReceiptPolling = new TransactionReceiptPollingRequest(_url);
 
-            // PollForReceipt checks every 2 seconds until a receipt exists; "Transaction mined"
-            // only means a receipt came back, not that the contract call succeeded.
+            // PollForReceipt checks every 2 seconds until a receipt exists or the poll fails;
+            // "Transaction mined" only means a receipt came back, not that the contract call
+            // succeeded.
             yield return transactionReceiptPolling.PollForReceipt(transactionHash, 2);
-            print("Transaction mined");
+            if (transactionReceiptPolling.Exception != null)
+                print("ERROR " + transactionReceiptPolling.Exception.Message);
+            else
+                print("Transaction mined");
         }
     }
 
@@ -180,7 +184,10 @@ public class BouncyToken_Behaviour : MonoBehaviour
             var transactionReceiptPolling = new TransactionReceiptPollingRequest(_url);
 
             yield return transactionReceiptPolling.PollForReceipt(transactionHash, 2);
-            print("Transaction mined");
+            if (transactionReceiptPolling.Exception != null)
+                print("ERROR " + transactionReceiptPolling.Exception.Message);
+            else
+                print("Transaction mined");
             yield return null;
         }
     }

@@ -183,6 +183,7 @@ public class CreateAccountForm_MVP : MonoBehaviour
         _name = _nam;
         if (IsEmptyOrWhitespace(_name))
         {
+            executeBtn.interactable = false;
             if (newAccount)
             {
                 passInputField.interactable = false;
@@ -195,6 +196,8 @@ public class CreateAccountForm_MVP : MonoBehaviour
         }
         else
         {
+            // A password typed before the name was cleared enables execute again.
+            UpdatePass(_password);
             if (newAccount)
             {
                 passInputField.interactable = true;

@@ -55,9 +55,9 @@ public class GPS : MonoBehaviour
             maxWait -= 1;
         }
 
-        // The counter reaches zero only when the loop ended by running out of waits, so the
-        // service never left Initializing.
-        if (maxWait < 1){
+        // The counter reaches zero when the loop ran out of waits; the service timed out only if it
+        // is still initializing after the last one.
+        if (maxWait < 1 && Input.location.status == LocationServiceStatus.Initializing){
 
             gpsTxt.text = "Timed out";
             print("Timed out");
@@ -98,6 +98,7 @@ public class GPS : MonoBehaviour
     private void OnDestroy(){
 
         StopAllCoroutines();
+        Input.location.Stop();
     }
 
 }

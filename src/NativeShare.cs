@@ -128,7 +128,9 @@ public class NativeShare : MonoBehaviour
 
 
         // Focus is lost when the chooser opens and comes back when the user returns, which ends
-        // the wait and releases isProcessing.
+        // the wait and releases isProcessing. The loss can come frames after the call, so it is
+        // waited for first.
+        yield return new WaitUntil(() => !isFocus);
         yield return new WaitUntil(() => { bool focusState = isFocus; return focusState; });
 
         isProcessing = false;

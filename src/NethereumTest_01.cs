@@ -68,8 +68,8 @@ public class NethereumTest_01 : MonoBehaviour
 
     public void GetBalance() {
 
-        // Only one balance request runs at a time; the flag is cleared only in the success
-        // callback.
+        // Only one balance request runs at a time; the flag is cleared in the success callback,
+        // or by GetAccountBalance when the request fails.
         if(requestIsRunning){return;}
         
         requestIsRunning = true;
@@ -101,6 +101,7 @@ public class NethereumTest_01 : MonoBehaviour
         inputField.gameObject.SetActive(false);
 
         currentPKey = null;
+        currentJson = null;
         accountBalanceTxt.text = "";
 
         PersistentAccountManager.accountManager.SetPublicAddress(accountAdress);
@@ -144,7 +145,7 @@ public class NethereumTest_01 : MonoBehaviour
     /// Reads the latest block balance in wei and converts it with 18 decimals, so
     /// 1500000000000000000 wei is reported as 1.5.
     /// </summary>
-    static IEnumerator GetAccountBalance(string address, Action<decimal> Callback) {
+    IEnumerator GetAccountBalance(string address, Action<decimal> Callback) {
 
         var token = new EthGetBalanceUnityRequest("https://kovan.infura.io");
          
@@ -160,8 +161,9 @@ public class NethereumTest_01 : MonoBehaviour
         }
         else {
 
-            // The exception is thrown inside the coroutine, so the callback never runs and
-            // requestIsRunning stays set.
+            // The exception is thrown inside the coroutine, so the callback never runs; the flag is
+            // cleared first so later balance requests still run.
+            requestIsRunning = false;
             throw new InvalidOperationException("Get balance request failed");
         }
   

@@ -99,8 +99,9 @@ public class TransferETHForm : MonoBehaviour {
 
         if (transactionTransferRequest.Exception != null) {
             print(transactionTransferRequest.Exception.Message);
-            // On failure the flag is cleared so the user can retry; the fields and panel stay as
-            // they are.
+            notificationTxt.text = transactionTransferRequest.Exception.Message;
+            // On failure the error replaces the signing notice and the flag is cleared so the user
+            // can retry; the fields and panel stay as they are.
             transfering = false;
         } else {
             var transactionHash = transactionTransferRequest.Result;
@@ -113,6 +114,13 @@ public class TransferETHForm : MonoBehaviour {
             //checking every 2 seconds to see if it is mined.
             
             yield return transactionReceiptPolling.PollForReceipt(transactionHash, 2); 
+
+            if (transactionReceiptPolling.Exception != null) {
+                print(transactionReceiptPolling.Exception.Message);
+                notificationTxt.text = transactionReceiptPolling.Exception.Message;
+                transfering = false;
+                yield break;
+            }
 
             print(MINED);
 
@@ -141,7 +149,14 @@ public class TransferETHForm : MonoBehaviour {
 
         // use the stored private key if there is one, otherwise decrypt the json file
         if (netereumTestController.GetCurrentPkey() == null) {
-            StartCoroutine(TransferEther(GetPrivateKey()));
+            try {
+                StartCoroutine(TransferEther(GetPrivateKey()));
+            } catch (Exception e) {
+                // A wrong password ends the send here, so the flag SendETH set is cleared for a retry.
+                print(e.Message);
+                notificationTxt.text = "wrong password";
+                transfering = false;
+            }
         }
         else {
             StartCoroutine(TransferEther(netereumTestController.GetCurrentPkey()));
@@ -193,6 +208,8 @@ public class TransferETHForm : MonoBehaviour {
         // Ignores clicks while a transfer is still pending.
         if (transfering)
             return;
+        // Set at the click, so a second click during the signing pause is ignored too.
+        transfering = true;
 
         StartCoroutine(SendCoroutine());
 

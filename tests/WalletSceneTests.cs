@@ -33,6 +33,8 @@ public class WalletSceneTests
         using var t = new SceneTest("wallet");
         var address = NewAddress();
         ChainTests.Chain("fund " + address + " 3");
+        // A failed request (a mistyped address) leaves later balance requests working.
+        t.Run("click ChangeAddress", "type AddressField 0xG12", "click AddressOk", "click GetBalance", "wait 1");
         t.Run("click ChangeAddress", "type AddressField " + address, "click AddressOk", "click GetBalance", "wait 1");
         Assert.Equal("3", Text(t, "EthBalance"));
 
@@ -50,6 +52,11 @@ public class WalletSceneTests
 
         t.Run("click HideResult");
         Assert.False(t.Find("ResultInfo").activeSelf);
+
+        // Another typed address drops the keystore too, so nothing can be sent with it.
+        t.Run("click ChangeAddress", "type AddressField " + address, "click AddressOk",
+            "click Transfer", "type ToAddress " + NewAddress(), "type Amount 1", "type TransferPass secret");
+        Assert.False(Pressable(t, "Send"));
     }
 
     [Fact]
@@ -65,7 +72,14 @@ public class WalletSceneTests
         t.Run("type Amount 1.5");
         Assert.True(Pressable(t, "Send"));
 
-        t.Run("click Send", "wait 5");
+        // A wrong password or a failing transfer says so, and the next click tries again.
+        t.Run("type TransferPass wrong", "click Send", "wait 1");
+        Assert.Equal("wrong password", Text(t, "TransferNotification"));
+        t.Run("type TransferPass secret", "type Amount 100", "click Send", "wait 1");
+        Assert.Contains("insufficient funds", Text(t, "TransferNotification"));
+
+        // A second click during the signing pause sends nothing more.
+        t.Run("type Amount 1.5", "click Send", "click Send", "wait 5");
         Assert.True(t.Said("Transfer transaction hash:0x"));
         Assert.True(t.Said("Transaction mined"));
         Assert.False(t.Find("TransferForm").activeSelf);

@@ -37,7 +37,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
     private BouncyRoulletteGameService.QueSlotBets qsbData;
     private BouncyRoulletteGameService.QueSlotBets qsbDataPolling;
 
-    private BouncyRoulletteGameService.SlotsAvailability slotsAvailabilityList;
+    private BouncyRoulletteGameService.SlotsAvailability slotsAvailabilityData;
 
 
     //create new game
@@ -94,7 +94,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
     public BouncyRoulletteGameService.QueSlotBets GetQueSlotBetsData(){ return qsbData; }
     public BouncyRoulletteGameService.QueSlotBets GetQSBpollData(){ return qsbDataPolling; }
 
-    public BouncyRoulletteGameService.SlotsAvailability GetSlotsAvailabilityData(){ return slotsAvailabilityList; }
+    public BouncyRoulletteGameService.SlotsAvailability GetSlotsAvailabilityData(){ return slotsAvailabilityData; }
 
     public BigInteger GetPendingTimeoutBlocks(){ return pendingTimeoutBlocks; }
     public BigInteger GetOpeningTimeoutBlocks(){ return openingTimeoutBlocks; }
@@ -139,8 +139,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
     /// Goes through a string and Byte.Parse, so sizes outside 0 to 255 throw instead of wrapping.
     /// </summary>
     public void CreateQueue(int _qSize){
-        string _q_size = _qSize.ToString();
-        byte qSize = Byte.Parse(_q_size);
+        byte qSize = Byte.Parse(_qSize.ToString());
         byte wpNumerator = 1;
 
         StartCoroutine(GetCreateQueueRequest(PersistentAccountManager.accountManager.GetPublicAddress(), qSize, Nethereum.Util.UnitConversion.Convert.ToWei((decimal)betAmountNewGame, 18), wpNumerator));
@@ -157,10 +156,9 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
         gameController.SetQueSize(_qSize);
 
-        string _q_size = _qSize.ToString();
-        queSizeNewGame = byte.Parse(_q_size);
+        queSizeNewGame = byte.Parse(_qSize.ToString());
 
-        int number10 = queSizeNewGame;
+        int queSize = queSizeNewGame;
 
         betSelectDropdown.ClearOptions();
         betSelectPercentages.Clear();
@@ -168,12 +166,11 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
         // Lists winning probabilities for numerators 1 to size-1. For size 4 the options are
         // "25.0%", "50.0%" and "75.0%", so dropdown index i stands for numerator i+1.
-        for(var i = 0; i < number10 - 1; i++){
-            // Both operands are cast to float so the division does not truncate to zero.
-            float _per = (float)(i+1) / (float)number10 * 100;
+        for(var i = 0; i < queSize - 1; i++){
+            // The numerator is cast to float so the division does not truncate to zero.
+            float _per = (float)(i+1) / queSize * 100;
 
-            string _percent100 = (_per).ToString("F1");//fix to dec places
-            betSelectPercentages.Add(_percent100+"%");
+            betSelectPercentages.Add(_per.ToString("F1")+"%");//fix to dec places
         }
 
 
@@ -181,7 +178,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         // The refilled dropdown shows its first entry, so that is the chance sent.
         betNumeratorNewGame = betSelectDropdown.value;
 
-        ((UnityEngine.UI.Selectable)this.betSelectDropdown).interactable = true;
+        betSelectDropdown.interactable = true;
         
     }
 
@@ -245,8 +242,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         // Converts the dropdown index to the numerator it represents, so index 0 is sent as
         // numerator 1. Byte.Parse throws if the result exceeds 255.
         betNumerator += 1;
-        string _v_betNum = betNumerator.ToString();
-        byte _betNum = Byte.Parse(_v_betNum);
+        byte _betNum = Byte.Parse(betNumerator.ToString());
 
         // betAmountNewGame is treated as whole ether and scaled by 10^18 into wei, so an amount of
         // 2 becomes 2000000000000000000 wei.
@@ -381,12 +377,12 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
         if (httpClient.Exception == null){
             /*Success logic*/
-            slotsAvailabilityList = bouncyRoulletteGameService.DecodeSlotsAvailability(httpClient.Result);
+            slotsAvailabilityData = bouncyRoulletteGameService.DecodeSlotsAvailability(httpClient.Result);
 
             // The log shows list position i as probability numerator i+1, matching the dropdown
             // numbering.
-            for (int i = 0; i < slotsAvailabilityList.SlotsAvailabilityList.Count; i++){
-                logTXT.text = logTXT.text + "\n\nprobabilityNum: " + (i+1) + "\nis available: " + slotsAvailabilityList.SlotsAvailabilityList[i];
+            for (int i = 0; i < slotsAvailabilityData.SlotsAvailabilityList.Count; i++){
+                logTXT.text = logTXT.text + "\n\nprobabilityNum: " + (i+1) + "\nis available: " + slotsAvailabilityData.SlotsAvailabilityList[i];
             }
         }
         else{
@@ -530,16 +526,16 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
                 // just sent in this bet.
                 gameController.AddRHPairToList(randHashPair);
 
-                var createQueueTransactionHash = httpClient.Result;
+                var placeBetTransactionHash = httpClient.Result;
 
-                print("PlaceBet transaction hash:" + createQueueTransactionHash);
-                logTXT.text = logTXT.text + "\n\nPlaceBet transaction hash:" + createQueueTransactionHash;
-                transactionMessage.SetHashTxt(createQueueTransactionHash);
+                print("PlaceBet transaction hash:" + placeBetTransactionHash);
+                logTXT.text = logTXT.text + "\n\nPlaceBet transaction hash:" + placeBetTransactionHash;
+                transactionMessage.SetHashTxt(placeBetTransactionHash);
                 transactionMessage.SetMessageText("transaction pending\nplease wait");
 
 
                 var transactionPollingService = new Nethereum.JsonRpc.UnityClient.TransactionReceiptPollingRequest(_url);
-                yield return transactionPollingService.PollForReceipt(createQueueTransactionHash, 2);
+                yield return transactionPollingService.PollForReceipt(placeBetTransactionHash, 2);
 
                 if(transactionPollingService.Exception != null)
                 {
@@ -551,7 +547,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
                 print("Transaction mined");
                 logTXT.text = logTXT.text + "\n\nTransaction mined";
-                transactionMessage.SetHashTxt(createQueueTransactionHash);
+                transactionMessage.SetHashTxt(placeBetTransactionHash);
                 transactionMessage.SetMessageText("transaction mined");
                 
                 yield return new WaitForSeconds(8f);
@@ -612,15 +608,15 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
                 transactionMessage.SetMessageText("ERROR " + httpClient.Exception.Message);
             }else{
 
-                var createQueueTransactionHash = httpClient.Result;
+                var openBetTransactionHash = httpClient.Result;
 
-                print("OpenBet transaction hash:" + createQueueTransactionHash);
-                logTXT.text = logTXT.text + "\n\nOpenBet transaction hash:" + createQueueTransactionHash;
-                transactionMessage.SetHashTxt(createQueueTransactionHash);
+                print("OpenBet transaction hash:" + openBetTransactionHash);
+                logTXT.text = logTXT.text + "\n\nOpenBet transaction hash:" + openBetTransactionHash;
+                transactionMessage.SetHashTxt(openBetTransactionHash);
                 transactionMessage.SetMessageText("transaction pending\nplease wait");
 
                 var transactionPollingService = new TransactionReceiptPollingRequest(_url);
-                yield return transactionPollingService.PollForReceipt(createQueueTransactionHash, 2);
+                yield return transactionPollingService.PollForReceipt(openBetTransactionHash, 2);
 
                 var transactionReceipt = transactionPollingService.Result;
                 
@@ -643,7 +639,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
                 print("Transaction mined; --|-- Bet Opened at Slot : " + commitmentOpenedEvent.SlotIndex);
                 
                 logTXT.text = logTXT.text + "\n\nTransaction mined";
-                transactionMessage.SetHashTxt(createQueueTransactionHash);
+                transactionMessage.SetHashTxt(openBetTransactionHash);
                 transactionMessage.SetMessageText("transaction mined\nBet Opened at Slot : " + commitmentOpenedEvent.SlotIndex);
 
                 gameController.OnBetOpened(commitmentOpenedEvent.SlotIndex);
@@ -660,7 +656,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
                 // State 3 is the value this client treats as every slot opened and the wheel ready
                 // to spin. It then stops the timeout display and fetches the winners.
-                if(queuesData.State == 3){
+                if(queuesData.State == (byte)GameState.FINISHED){
                     Debug.Log("Ready To SPIN!!!");
                     spinButton.SetActive(true);
                     gameController.StopTimeoutRoutine();
@@ -710,7 +706,7 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
         Debug.Log("CHECKing FOR GameState CHANGE! for ID: " + queueID);
         yield return StartCoroutine(CheckQueueWithIDRequest(queueID));
 
-        if(queuesData.State == 3){
+        if(queuesData.State == (byte)GameState.FINISHED){
             Debug.Log("Ready To SPIN!!!");
             spinButton.SetActive(true);
             gameController.StopTimeoutRoutine();

@@ -95,22 +95,22 @@ public class BouncyToken_Behaviour : MonoBehaviour
     /// </summary>
     private IEnumerator GetAllowanceRequest(string address, System.Action<decimal> Callback)
     {
-        var balanceOfRequest = new EthCallUnityRequest(_url);
+        var allowanceRequest = new EthCallUnityRequest(_url);
         var input = bouncyTokenService.CreateAllowanceInput(address);
 
         Debug.Log("Checking Token Allowance of: " + address);
 
-        yield return balanceOfRequest.SendRequest(input, Nethereum.RPC.Eth.DTOs.BlockParameter.CreateLatest());
+        yield return allowanceRequest.SendRequest(input, Nethereum.RPC.Eth.DTOs.BlockParameter.CreateLatest());
 
-        if (balanceOfRequest.Exception == null)
+        if (allowanceRequest.Exception == null)
         {
             // The callback runs only on success, so the displayed allowance is left unchanged when
             // the call fails.
-            Callback(bouncyTokenService.DecodeAllowance(balanceOfRequest.Result));
+            Callback(bouncyTokenService.DecodeAllowance(allowanceRequest.Result));
         }
         else
         {
-            Debug.Log("Error getting balance: " + balanceOfRequest.Exception.Message);
+            Debug.Log("Error getting balance: " + allowanceRequest.Exception.Message);
         }
     }
 

@@ -84,8 +84,8 @@ public class GameController : MonoBehaviour
     bool pollOpenedFlag;
 
     float timeDelay = 10f; // time in seconds
-    float timer1;
-    float timer2;
+    float timerNewBets;
+    float timerTimeout;
     float timerOpened;
 
     int[] lastWinSlot;
@@ -104,8 +104,8 @@ public class GameController : MonoBehaviour
 
         randHashPairsList = new List<RandHashUtils.RandHashPair>();
 
-        timer1 = timeDelay;
-        timer2 = timeDelay;
+        timerNewBets = timeDelay;
+        timerTimeout = timeDelay;
         timerOpened = timeDelay;
     }
 
@@ -115,27 +115,27 @@ public class GameController : MonoBehaviour
         // its countdown runs out.
         if (pollFlag)
         {
-            if (timer1 <= 0f)
+            if (timerNewBets <= 0f)
             {
                 StartCoroutine(PollForNewBets(queueData));
-                timer1 = timeDelay;
+                timerNewBets = timeDelay;
             }
             else
             {
-                timer1 -= Time.deltaTime;
+                timerNewBets -= Time.deltaTime;
             }
         }
 
         if (pollTimeoutFlag)
         {
-            if (timer2 <= 0f)
+            if (timerTimeout <= 0f)
             {
                 StartCoroutine(TimeoutCrt(queueData));
-                timer2 = timeDelay;
+                timerTimeout = timeDelay;
             }
             else
             {
-                timer2 -= Time.deltaTime;
+                timerTimeout -= Time.deltaTime;
             }
         }
 
@@ -604,10 +604,10 @@ public class GameController : MonoBehaviour
                 betSlots[i].DeactivateToken();
             else
             {
-                float percent = (((float)(i + 1) / (float)size) * 100.0f);
+                float percent = (((float)(i + 1) / size) * 100.0f);
                 betSlots[i].percentTxt.text = percent.ToString("F1") + "%";
                 betSlots[i].SetPercent(percent);
-                float coef = ((float)size / (float)(i + 1));
+                float coef = ((float)size / (i + 1));
                 betSlots[i].multiplerTxt.text = "X" + coef.ToString("F1");
                 Debug.Log("PERCENT: " + percent + " pos: " + i + " size: " + size + " Coeff: " + coef);
 
@@ -682,8 +682,7 @@ public class GameController : MonoBehaviour
 
     static string ByteArrayToString(byte[] ba)
     {
-        string hex = "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
-        return hex;
+        return "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
     }
 
     ///
@@ -788,8 +787,8 @@ public class GameController : MonoBehaviour
 
     internal void ResetTimers()
     {
-        timer2 = timeDelay;
-        timer1 = timeDelay;
+        timerTimeout = timeDelay;
+        timerNewBets = timeDelay;
     }
 
     internal void StopTimeoutRoutine()
@@ -815,7 +814,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     internal void UpdateWheelTextureOnNewGame(int _id)
     {
-        float newPercent = (float)_id / (float)queSize * 100;
+        float newPercent = (float)_id / queSize * 100;
         dynamicWheelTexture.OnBetOpened(newPercent);
         Debug.Log("% set to: " + newPercent + " from WPN :" + _id + " QueSize " + queSize);
     }

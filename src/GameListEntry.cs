@@ -37,16 +37,16 @@ public class GameListEntry : MonoBehaviour
         // previous text in place.
         switch (state)
         {
-            case 0:
+            case (int)GameState.PENDING:
                 stateTxt.text = ACCEPTING;
                 break;
-            case 1:
+            case (int)GameState.OPENING:
                 stateTxt.text = REVEAL;
                 break;
-            case 2:
+            case (int)GameState.TIMEDOUT:
                 stateTxt.text = TIMED;
                 break;
-            case 3:
+            case (int)GameState.FINISHED:
                 stateTxt.text = FINISHED;
                 break;
         }

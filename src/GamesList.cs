@@ -103,7 +103,7 @@ public class GamesList : MonoBehaviour
             int numOfSlots = 0;
 
             //If Queue is free, set avaialability
-            if ((int)queuesData.State == 0)
+            if (queuesData.State == (byte)GameState.PENDING)
             {
                 yield return CheckSlotsAvailabilityRequest(qID.ToString());
                 if (availabilityData == null) { Destroy(newGameEntry.gameObject); showedGames--; continue; }
@@ -139,8 +139,8 @@ public class GamesList : MonoBehaviour
     {
         var ethGetQueue = new EthCallUnityRequest(URL);
 
-        var queueQuantityVariables = bouncyRoulletteGameService.CreateQueuesInput(qID);
-        yield return ethGetQueue.SendRequest(queueQuantityVariables, BlockParameter.CreateLatest());
+        var queueVariables = bouncyRoulletteGameService.CreateQueuesInput(qID);
+        yield return ethGetQueue.SendRequest(queueVariables, BlockParameter.CreateLatest());
 
         if (ethGetQueue.Exception == null)
         {

@@ -19,7 +19,7 @@ public class BallAudio : MonoBehaviour
 	private Rigidbody ballRB;
 	private AudioSource audioSource;
 	private bool lounched;
-	private float startTime;
+	private float nextPollTime;
 	private float pollTime;
 	private float linearVel;
 	private float impactVel;
@@ -51,7 +51,7 @@ public class BallAudio : MonoBehaviour
 		pollTime = Time.time;
 		// The first speed check comes pollDelay after enabling, so the ball at rest at launch does
 		// not count as slowed.
-		startTime = Time.time + pollDelay;
+		nextPollTime = Time.time + pollDelay;
 
 		if (audioSource == null) {
 			audioSource = GetComponent<AudioSource>();
@@ -108,9 +108,9 @@ public class BallAudio : MonoBehaviour
 			return;
 		
 		pollTime += Time.deltaTime;
-		if (pollTime >= startTime)  // runs by pollDelay
+		if (pollTime >= nextPollTime)  // runs by pollDelay
 		{
-			startTime += pollDelay;
+			nextPollTime += pollDelay;
 
 			// Squared speed again: a threshold of 4 means a speed below 2.
 			linearVel = ballRB.velocity.sqrMagnitude;

@@ -62,14 +62,14 @@ public class BetHistoryManager_LMP : MonoBehaviour {
             stackHistory[stackHistory.Count - 1].playerIdx = -1;
             stackHistory.RemoveAt(stackHistory.Count - 1);
             valueHistory.RemoveAt(valueHistory.Count - 1);
-            int _cp = GameManager_LMP.gmInstance.mpPanel.currentPlayer;
+            int _currentPlayer = GameManager_LMP.gmInstance.mpPanel.currentPlayer;
 
-            UnityEngine.Debug.Log("current player == " + _cp + " ValueHistorySize : " + valueHistory.Count);
+            UnityEngine.Debug.Log("current player == " + _currentPlayer + " ValueHistorySize : " + valueHistory.Count);
 
         } else {
-            int _cp = GameManager_LMP.gmInstance.mpPanel.currentPlayer;
-            stackHistory[_cp].Remove(valueHistory[_cp]);
-            UnityEngine.Debug.Log("current player == " + _cp + "ValueHistorySize : " + valueHistory.Count);
+            int _currentPlayer = GameManager_LMP.gmInstance.mpPanel.currentPlayer;
+            stackHistory[_currentPlayer].Remove(valueHistory[_currentPlayer]);
+            UnityEngine.Debug.Log("current player == " + _currentPlayer + "ValueHistorySize : " + valueHistory.Count);
        
           }
 

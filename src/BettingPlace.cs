@@ -111,7 +111,7 @@ public class BettingPlace : MonoBehaviour
         texts[0].SetText(stringBuilder.ToString());
 
         // Multypliers Texts Update :
-        winCoeficient = (float)Math.Round((double)(100f / percentage), 1);
+        winCoeficient = (float)Math.Round(100f / percentage, 1);
 
         stringBuilder.Remove(0, stringBuilder.Length);
         stringBuilder.AppendFormat("{0:F1}", winCoeficient);

@@ -166,8 +166,7 @@ public class BettingPlace_LMP : MonoBehaviour {
 
     public void PlayFX(int idx)
     {
-        Vector3 pos = chipStacks[idx].GetComponentInChildren<Transform>().position;
-        pSys.transform.position = pos;
+        pSys.transform.position = chipStacks[idx].GetComponentInChildren<Transform>().position;
         pSys.Play();
     }
 

@@ -155,20 +155,17 @@ public class DynamicTexture : MonoBehaviour
 
     public int GetChipValue(int index)
     {
-        int value = bettingPlaces[index].chipStack.GetValue();
-        return value;
+        return bettingPlaces[index].chipStack.GetValue();
     }
 
     public float GetCoefficient(int index)
     {
-        float winCoeficient = bettingPlaces[index].winCoeficient;
-        return winCoeficient;
+        return bettingPlaces[index].winCoeficient;
     }
 
     public float GetPercentage(int index)
     {
-        float percentage = bettingPlaces[index].GetPercentage();
-        return percentage;
+        return bettingPlaces[index].GetPercentage();
     }
 
     public int GetQSize()
@@ -214,7 +211,7 @@ public class DynamicTexture : MonoBehaviour
             betplaceTransforms[i].gameObject.SetActive(false);
         }
         // The table shifts one unit right per size step above 2.
-        betspaceParent.localPosition = Vector3.right * (float)(qsize - 2);
+        betspaceParent.localPosition = Vector3.right * (qsize - 2);
 
         // Shows qsize-1 places, so size 10 needs at least 9. Stopping before index qsize-1 keeps
         // every percentage above zero.

@@ -61,9 +61,7 @@ public class JS_API_InteropLayer : MonoBehaviour
             return;
         }
         // value is a queue size and dropdown entries start at size 2, so size 5 selects index 3.
-        int drop_value = value - 2;
-
-        GameManager.gmInstance.dynTextureBehavior.dropdown.value = drop_value;
+        GameManager.gmInstance.dynTextureBehavior.dropdown.value = value - 2;
     }
     void AskForMoney()
     {
@@ -157,8 +155,7 @@ public class JS_API_InteropLayer : MonoBehaviour
     {
         Debug.Log(" AskForGameState! ");
         
-        string response  = GetQueueJson(queueId);
-        return response;
+        return GetQueueJson(queueId);
     }
 
     private int queueId = 1;

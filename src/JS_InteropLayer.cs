@@ -33,8 +33,7 @@ public class JS_InteropLayer : MonoBehaviour
         if (GameManager.canSpin)
             return;
 
-        int val = value - 2;
-        GameManager.gmInstance.dynTextureBehavior.dropdown.value=val;
+        GameManager.gmInstance.dynTextureBehavior.dropdown.value=value - 2;
     }
 
 

@@ -51,7 +51,7 @@ public class MultyPlayer_Panel : MonoBehaviour
         // qsize is 0.
         Invoke("UpdatePanels", 1f);
 
-        state = 0;
+        state = PlayerState.MOVEBET;
 
         mask = this.GetComponent<Mask>();
         // The mask stays off while unfolded. FoldPanel turns it on so rows outside the shrinking
@@ -221,13 +221,13 @@ public class MultyPlayer_Panel : MonoBehaviour
         {
             currentPlayer = 0;
 
-            if (state == 0)
+            if (state == PlayerState.MOVEBET)
             {
                 state = 1;
             }
             else
             {
-                state = 0;
+                state = PlayerState.MOVEBET;
                 // Player 1's balance is swapped in first: clearing the history stores the balance
                 // held into the current player's row.
                 this.UpdateCurrentBalance();
@@ -240,7 +240,7 @@ public class MultyPlayer_Panel : MonoBehaviour
         // currentPlayer has already wrapped to 0 at a circuit end, so row 0 is highlighted here.
         playerTexts[currentPlayer].color = Color.white;
         this.UpdateCurrentBalance();
-        if (state == 0)
+        if (state == PlayerState.MOVEBET)
         {
             GameManager_LMP.gmInstance.NextPlayer();
         }

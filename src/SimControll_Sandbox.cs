@@ -54,7 +54,7 @@ public class SimControll_Sandbox : MonoBehaviour
             // scene itself.
             mainScene.GetPhysicsScene().Simulate(Time.fixedDeltaTime);
 
-            var marker = (GameObject)Instantiate(markerPrefab, ballRB.transform.position, Quaternion.identity, this.transform);
+            var marker = Instantiate(markerPrefab, ballRB.transform.position, Quaternion.identity, this.transform);
             markers.Add(marker);
         }
     }

@@ -123,7 +123,7 @@ public class SpinController : MonoBehaviour
 
             if (plotTrajectory)
             {
-                var marker = (GameObject)Instantiate(markerPrefab, ball.transform.position, Quaternion.identity, this.transform);
+                var marker = Instantiate(markerPrefab, ball.transform.position, Quaternion.identity, this.transform);
                 markers.Add(marker);
             }
 
@@ -145,12 +145,12 @@ public class SpinController : MonoBehaviour
             Ray ray = new Ray(ball.transform.position, -Vector3.up);
 
             // Converts the layer index into a one-bit mask for the raycast.
-            int layerFromString = 1 << LayerMask.NameToLayer("LowRing");
+            int lowRingMask = 1 << LayerMask.NameToLayer("LowRing");
 
             // Automatic physics is back on from here, whether or not the check succeeds.
             Physics.autoSimulation = true;
 
-            if (Physics.Raycast(ray, out hit, 0.1f, layerFromString))
+            if (Physics.Raycast(ray, out hit, 0.1f, lowRingMask))
             {
                 Vector2 position = hit.textureCoord;
                 // Scales UV to pixels, assuming mainTexture is 512x512.

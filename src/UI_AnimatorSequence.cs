@@ -80,8 +80,7 @@ public class UI_AnimatorSequence : MonoBehaviour
         objectUiAnimators = _objectUiAnimatorsDict.GroupBy(x => x.Value)
                 .ToDictionary(t => t.Key, t => t.Select(r => r.Key).ToList());
 
-        var objectListLength = objectUiAnimators.Count;
-        return objectListLength;
+        return objectUiAnimators.Count;
     }
 
     public void AddNewToSequence(GameObject _object)

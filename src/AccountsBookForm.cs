@@ -257,7 +257,7 @@ public class AccountsBookForm : MonoBehaviour
         {
             // Any exception from decryption or the steps after it ends in the catch and shows
             // "wrong password".
-            byte[] privateKey = (byte[])service.DecryptKeyStoreFromJson(password, accountsBook.accounts[selected].eJson);
+            byte[] privateKey = service.DecryptKeyStoreFromJson(password, accountsBook.accounts[selected].eJson);
             var key = ByteArrayToString(privateKey);
             // The account manager is only written after decryption succeeds.
             PersistentAccountManager.accountManager.SetPublicAddress(accountsBook.accounts[selected].publicAddress);
@@ -344,8 +344,7 @@ public class AccountsBookForm : MonoBehaviour
     private static string ByteArrayToString(byte[] ba)
     {
         // BitConverter gives "AB-01", which becomes "0xab01".
-        string hex = "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
-        return hex;
+        return "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
     }
 
     private bool IsEmptyOrWhitespace(string value)

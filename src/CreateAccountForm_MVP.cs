@@ -86,11 +86,11 @@ public class CreateAccountForm_MVP : MonoBehaviour
             CreateAccount(_pass, (address, encryptedJson, pKey) =>
             {
                 print(address);
-                AccountData newAccount = new AccountData(_name, address, encryptedJson);
+                AccountData accountData = new AccountData(_name, address, encryptedJson);
                 PersistentAccountManager.accountManager.SetPublicAddress(address);
                 PersistentAccountManager.accountManager.SetEncryptedJsonKey(encryptedJson);
                 PersistentAccountManager.accountManager.SetPKey(pKey);
-                SaveSystem.SaveAccount(newAccount);
+                SaveSystem.SaveAccount(accountData);
 
                 newAccountCreatedEvent.Raise();
             });
@@ -113,15 +113,14 @@ public class CreateAccountForm_MVP : MonoBehaviour
                 if (address.Length == 40)
                 {
                     Debug.Log("adress was 40 char in length");
-                    string ad = address;
-                    address = "0x" + ad;
+                    address = "0x" + address;
                     Debug.Log("adress now is : " + address.Length + " long");
                 }
                 PersistentAccountManager.accountManager.SetPublicAddress(address);
                 PersistentAccountManager.accountManager.SetEncryptedJsonKey(_eJson);
                 PersistentAccountManager.accountManager.SetPKey(pKey);
-                AccountData newAccount = new AccountData(_name, address, _eJson);
-                SaveSystem.SaveAccount(newAccount);
+                AccountData accountData = new AccountData(_name, address, _eJson);
+                SaveSystem.SaveAccount(accountData);
 
                 existingAccountSavedEvent.Raise();
             }
@@ -145,12 +144,12 @@ public class CreateAccountForm_MVP : MonoBehaviour
         string _address = myKey.GetPublicAddress();
         byte[] _privateKey = myKey.GetPrivateKeyAsBytes();
 
-        string _privatkey = myKey.GetPrivateKey();
+        string _privateKeyHex = myKey.GetPrivateKey();
 
         var ks = new KeyStoreService();
         string encryptedjson = ks.EncryptAndGenerateDefaultKeyStoreAsJson(password, _privateKey, _address);
 
-        callback(_address, encryptedjson, _privatkey);
+        callback(_address, encryptedjson, _privateKeyHex);
 
     }
 
@@ -310,7 +309,6 @@ public class CreateAccountForm_MVP : MonoBehaviour
     /// </summary>
     private static string ByteArrayToString(byte[] ba)
     {
-        string hex = "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
-        return hex;
+        return "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
     }
 }

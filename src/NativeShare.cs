@@ -131,7 +131,7 @@ public class NativeShare : MonoBehaviour
         // the wait and releases isProcessing. The loss can come frames after the call, so it is
         // waited for first.
         yield return new WaitUntil(() => !isFocus);
-        yield return new WaitUntil(() => { bool focusState = isFocus; return focusState; });
+        yield return new WaitUntil(() => isFocus);
 
         isProcessing = false;
     }

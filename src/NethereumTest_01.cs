@@ -147,14 +147,14 @@ public class NethereumTest_01 : MonoBehaviour
     /// </summary>
     IEnumerator GetAccountBalance(string address, Action<decimal> Callback) {
 
-        var token = new EthGetBalanceUnityRequest("https://kovan.infura.io");
+        var balanceRequest = new EthGetBalanceUnityRequest("https://kovan.infura.io");
          
-        yield return token.SendRequest(address, BlockParameter.CreateLatest());
+        yield return balanceRequest.SendRequest(address, BlockParameter.CreateLatest());
  
 
-        if (token.Exception == null)
+        if (balanceRequest.Exception == null)
         {
-            var balanceWei = token.Result.Value;
+            var balanceWei = balanceRequest.Result.Value;
             var balance = UnitConversion.Convert.FromWei(balanceWei, 18);
         
             Callback(balance);

@@ -93,9 +93,7 @@ public class PersistentAccountManager : MonoBehaviour
     /// </summary>
     public string ByteArrayToString(byte[] ba){
 
-        string hex = "0x" + System.BitConverter.ToString(ba).Replace("-", "").ToLower();
-
-        return hex;
+        return "0x" + System.BitConverter.ToString(ba).Replace("-", "").ToLower();
     }
 
 

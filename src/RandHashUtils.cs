@@ -52,8 +52,7 @@ public class RandHashUtils
     public byte[] GetByteHash(byte[] _randomBytes)
     {
 
-        byte[] hashedBytes = hasher.CalculateHash(_randomBytes);
-        return hashedBytes;
+        return hasher.CalculateHash(_randomBytes);
     }
 
     public string GetByteToHexString(byte[] bytes)

@@ -53,9 +53,7 @@ public static class SaveSystem
         {
             string json = File.ReadAllText(path);
 
-            AccountsBook accountsBook = JsonConvert.DeserializeObject<AccountsBook>(json);
-
-            return accountsBook;
+            return JsonConvert.DeserializeObject<AccountsBook>(json);
         }
         else
         {
@@ -70,8 +68,7 @@ public static class SaveSystem
     {
         if (File.Exists(filePath))
         {
-            string json = File.ReadAllText(filePath);
-            return json;
+            return File.ReadAllText(filePath);
         }
         else
         {

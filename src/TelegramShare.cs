@@ -62,8 +62,8 @@ public class TelegramShare : MonoBehaviour
         int n = appList.Call<int>("size");
         for (int i = 0; i < n; i++)
         {
-            AndroidJavaObject appInfo1 = appList.Call<AndroidJavaObject>("get", i);
-            string package = appInfo1.Get<string>("packageName");
+            AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get", i);
+            string package = appInfo.Get<string>("packageName");
             if(package.CompareTo(packageName) == 0)
             {
                 return true;
@@ -98,7 +98,7 @@ public class TelegramShare : MonoBehaviour
         // The share activity takes the focus first.
         yield return new WaitUntil(() => !isFocus);
         // WaitUntil the player come back to our app
-        yield return new WaitUntil(() => { var cond = isFocus; return cond; });
+        yield return new WaitUntil(() => isFocus);
 
 
         isProcessing = false;

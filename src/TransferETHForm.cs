@@ -67,9 +67,8 @@ public class TransferETHForm : MonoBehaviour {
     #region helper methods
 
     static string ByteArrayToString(byte[] ba) {
-        // Produces lowercase hex with a 0x prefix, for example bytes 0A FF become "0xaff".
-        string hex = "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
-        return hex;
+        // Produces lowercase hex with a 0x prefix, for example bytes 0A FF become "0x0aff".
+        return "0x" + BitConverter.ToString(ba).Replace("-", "").ToLower();
     }
 
     string GetPrivateKey() {

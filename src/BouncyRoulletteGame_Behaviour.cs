@@ -158,17 +158,15 @@ public class BouncyRoulletteGame_Behaviour : MonoBehaviour
 
         queSizeNewGame = byte.Parse(_qSize.ToString());
 
-        int queSize = queSizeNewGame;
-
         betSelectDropdown.ClearOptions();
         betSelectPercentages.Clear();
 
 
         // Lists winning probabilities for numerators 1 to size-1. For size 4 the options are
         // "25.0%", "50.0%" and "75.0%", so dropdown index i stands for numerator i+1.
-        for(var i = 0; i < queSize - 1; i++){
+        for(var i = 0; i < queSizeNewGame - 1; i++){
             // The numerator is cast to float so the division does not truncate to zero.
-            float _per = (float)(i+1) / queSize * 100;
+            float _per = (float)(i+1) / queSizeNewGame * 100;
 
             betSelectPercentages.Add(_per.ToString("F1")+"%");//fix to dec places
         }
